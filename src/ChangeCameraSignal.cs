@@ -1,0 +1,11 @@
+using UnityEngine;
+using strange.extensions.signal.impl;
+
+/// <summary>
+/// Carries the CameraMode to switch to.
+/// </summary>
+public class ChangeCameraSignal : Signal<CameraMode>
+{
+    public ChangeCameraSignal () { }
+
+}

@@ -1,0 +1,75 @@
+using UnityEngine;
+using RootMotion.FinalIK;
+
+[RequireComponent(typeof(AudioSource))]
+public class FootTrigger : MonoBehaviour {
+
+	public ParticleSystem dust;
+	public Transform ParticleDustParent;
+	public float Stifness;
+
+	AudioSource audioSource;
+	float oldZ;
+	float Zspeed;
+	Vector3 RelativePos;
+	public LimbIK limb;
+	public bool FootDown;
+	Vector3 TargetPosition;
+	float targetstifness;
+	// Use this for initialization
+	void Start () {
+		audioSource = GetComponent<AudioSource>();
+		// Unparents the dust holder so the dust stays where the foot landed instead of moving with
+		// the leg.
+		ParticleDustParent.parent = null;
+
+	}
+	
+	/// <summary>
+	/// Each footstep plays the sound first, then the dust.
+	/// </summary>
+	public void Trigger(){
+
+		PlaySound ();
+		PlayParticle ();
+		
+
+	}
+	
+	// Update is called once per frame
+	void Update () {
+
+
+	
+	}
+
+	void LateUpdate(){
+
+	}
+
+	void PlayParticle(){
+
+
+		if (ParticleDustParent == null) {
+			return;
+			
+		}
+		dust.Play ();
+	
+
+
+	}
+	void PlaySound(){
+
+
+		float pitch = audioSource.pitch;
+		float volume = audioSource.volume;
+		// Pitch and volume get a random offset of up to 0.6 either way for this one step, then are
+		// restored so the offsets never build up across steps.
+		audioSource.pitch = pitch + Random.Range(-.6f,.6f);
+		audioSource.volume = volume + Random.Range(-.6f,.6f);
+		audioSource.Play();
+		audioSource.pitch = pitch;
+		audioSource.volume = volume;
+	}
+}
