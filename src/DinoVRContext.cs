@@ -6,7 +6,6 @@ using strange.extensions.signal.impl;
 using Dalreto.Framework;
 using UnityEngine.SceneManagement;
 using Dalreto.RoutineRunner;
-using Dalreto.Sound;
 
 
 public class DinoVRContext : SignalContext

@@ -3,10 +3,8 @@ using strange.extensions.context.api;
 using strange.extensions.context.impl;
 using strange.extensions.signal.impl;
 using UnityEngine.SceneManagement;
-using Cardboard;
 using UnityEngine.UI;
 using Dalreto.RoutineRunner;
-using Dalreto.Sound;
 
 
 public class DinoVRRoot : ContextView

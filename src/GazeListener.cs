@@ -1,5 +1,4 @@
 using UnityEngine;
-using RSG;
 using System.Collections;
 using System;
 using strange.extensions.signal.impl;

@@ -47,6 +47,7 @@ public class LoadNextSceneOnMultiTap : MonoBehaviour
 				if (count >= tapCount)
 				{
 					count = 0;
+					SceneManager.LoadScene((SceneManager.GetActiveScene().buildIndex + 1) % SceneManager.sceneCountInBuildSettings);
 				}
 			}
 			else

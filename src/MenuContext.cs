@@ -29,5 +29,7 @@ public class MenuContext : LazyContext
 		this.mediationBinder.Bind<OverallView>().To<OverallMediator>();
 		this.mediationBinder.Bind<ContentView>().To<ContentMediator>();
 		this.mediationBinder.Bind<TransitionView>().To<TransitionMediator>();
+		this.mediationBinder.Bind<WallView>().To<WallMediator>();
+		this.mediationBinder.Bind<WallCardView>().To<WallCardMediator>();
 	}
 }

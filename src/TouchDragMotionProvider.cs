@@ -2,10 +2,10 @@ using UnityEngine;
 using Vuforia;
 
 /// <summary>
-/// Vuforia motion provider that turns a one-finger drag into the camera rotation, keeps turning
+/// Motion provider that turns a one-finger drag into the camera rotation, keeps turning
 /// with decaying momentum after release, clamps pitch and removes roll.
 /// </summary>
-public class TouchDragMotionProvider : Vuforia.IMotionProvider {
+public class TouchDragMotionProvider : IMotionProvider {
     public float damp = 10, groundMaxAngleX = 35, skyMaxAngleX = 50;
     public Vector2 speed = new Vector2(0.3f, 0.3f);
 

@@ -3,9 +3,6 @@ using strange.extensions.context.impl;
 using strange.extensions.mediation.impl;
 using strange.extensions.signal.impl;
 using Dalreto.Framework;
-using Dalreto.MVC;
-using Smart.Attributes;
-using Dalreto.Sound;
 
 namespace Dalreto.Application
 {
@@ -40,6 +37,7 @@ namespace Dalreto.Application
 
             // Every finished load also resets the frame-rate cap from that load's transition data.
             commandBinder.Bind<FinishLoadSceneSignal>().To<ChangeTargetFrameRateCommand>();
+            commandBinder.Bind<FinishTransitionOutSignal>().To<InitializeARCommand>();
 
             // InSequence makes each Start command finish before its Load command runs.
             commandBinder.Bind<LoadDinoSafariSceneSignal>()

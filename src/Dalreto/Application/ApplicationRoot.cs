@@ -5,7 +5,6 @@ using strange.extensions.context.api;
 using strange.extensions.context.impl;
 using strange.extensions.signal.impl;
 using Dalreto.Framework.FSM;
-using Dalreto.Application.FSM;
 using Dalreto.Framework;
 
 namespace Dalreto.Application

@@ -1,0 +1,8 @@
+using strange.extensions.mediation.impl;
+
+/// <summary>
+/// Mediator paired with OverallView in MenuContext.
+/// </summary>
+public class OverallMediator : Mediator
+{
+}

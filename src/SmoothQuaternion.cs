@@ -1,0 +1,72 @@
+using UnityEngine;
+
+/// <summary>
+/// A rotation that follows a target rotation along the shortest arc: its turn rate grows by
+/// accelerationSpeed degrees per second², never exceeds maxSpeed degrees per second, and near the
+/// target it is held to the remaining angle times deaccelerateSpeed, so it eases to rest on the
+/// target without passing it.
+/// </summary>
+public class SmoothQuaternion
+{
+    /// <summary> Turn rate gained per second, in degrees per second². </summary>
+    public float accelerationSpeed;
+    /// <summary> Highest turn rate, in degrees per second. </summary>
+    public float maxSpeed;
+    /// <summary> Near the target the turn rate is at most the remaining angle times this, per second. </summary>
+    public float deaccelerateSpeed;
+
+    /// <summary> Remaining angles (degrees) at or below this count as arrived. </summary>
+    private const float SettleAngle = 0.01f;
+
+    private Quaternion currentValue;
+    private float currentSpeed;
+
+    public SmoothQuaternion(Quaternion value, float accelerationSpeed, float maxSpeed, float deaccelerateSpeed)
+    {
+        this.currentValue = value;
+        this.accelerationSpeed = accelerationSpeed;
+        this.maxSpeed = maxSpeed;
+        this.deaccelerateSpeed = deaccelerateSpeed;
+    }
+
+    /// <summary>
+    /// Turns the rotation deltaTime seconds toward target and returns it. The turn rate carries over
+    /// from frame to frame even when the target changes.
+    /// </summary>
+    public Quaternion MoveToTarget(Quaternion target, float deltaTime)
+    {
+        float angle = Quaternion.Angle(currentValue, target);
+        if (angle <= SettleAngle)
+        {
+            currentValue = target;
+            currentSpeed = 0f;
+            return currentValue;
+        }
+
+        currentSpeed = Mathf.Min(currentSpeed + accelerationSpeed * deltaTime, Mathf.Min(maxSpeed, angle * deaccelerateSpeed));
+
+        float step = currentSpeed * deltaTime;
+        if (step >= angle - SettleAngle)
+        {
+            currentValue = target;
+            currentSpeed = 0f;
+        }
+        else
+        {
+            currentValue = Quaternion.Slerp(currentValue, target, step / angle);
+        }
+        return currentValue;
+    }
+
+    /// <summary> Puts the rotation somewhere else; the turn rate is kept. </summary>
+    public void SetCurrentValue(Quaternion value)
+    {
+        currentValue = value;
+    }
+
+    /// <summary> Turn rate in degrees per second; 0 once resting on the target. </summary>
+    public float GetCurrentVelocity()
+    {
+        return currentSpeed;
+    }
+}
