@@ -104,7 +104,8 @@ namespace UnityEngine
 		{
 			if (done) return;
 			if (owner == null || !owner.gameObject.activeInHierarchy) { done = true; return; }
-			if (!routine.MoveNext()) { done = true; return; }
+			try { if (!routine.MoveNext()) { done = true; return; } }
+			catch (System.Exception e) { Debug.LogException(e); done = true; return; }
 			waiting = routine.Current;
 			yieldedFrame = Time.frameCount;
 			if (waiting is WaitForSeconds w) resumeAt = Time.time + w.seconds;
