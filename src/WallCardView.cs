@@ -83,6 +83,7 @@ public class WallCardView : View
 
     private GazeCaster caster;
     private GazeAudioListener audioListener;
+    private WallCardButton safariButton;
 
     public Dino Dino
     {
@@ -121,6 +122,7 @@ public class WallCardView : View
 
         caster = FindObjectOfType<GazeCaster>();
         audioListener = GetComponentInChildren<GazeAudioListener>();
+        safariButton = ButtonGazeListener.GetComponent<WallCardButton>();
         // Only cards of the focused era play gaze audio.
         if (audioListener != null) audioListener.enabled = MyEraIndex == FocusEraIndex;
 
@@ -247,6 +249,8 @@ public class WallCardView : View
             // Started by name so that OnGazeOutRecursive can stop it by name.
             this.StartCoroutine("WaitForZoomTargetReached");
             this.isFocused = true; // Set focus state to true
+            // The safari button grows while its card has focus, so it can be gazed once still.
+            if (safariButton != null) safariButton.OnParentHasFocus();
         }
     }
 
@@ -279,6 +283,7 @@ public class WallCardView : View
         }
 
         isFocused = false; // Set focus state to false
+        if (safariButton != null) safariButton.OnParentLostFocus();
     }
 
     private void Update()
