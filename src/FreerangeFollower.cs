@@ -139,7 +139,7 @@ public class FreerangeFollower : MonoBehaviour {
 	void Start () {
 
 		//INFO: This prevents the dino from stumbling on placed objects in certain scenes
-		if (FindObjectsOfType<ARView>()!=null)
+		if (FindObjectOfType<ARView>()!=null)
 		{
 			CollisionChecking=false;
 		}

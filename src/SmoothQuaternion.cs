@@ -35,7 +35,7 @@ public class SmoothQuaternion
     /// </summary>
     public Quaternion MoveToTarget(Quaternion target, float deltaTime)
     {
-        float angle = Quaternion.Angle(currentValue, target);
+        float angle = AngleBetween(currentValue, target);
         if (angle <= SettleAngle)
         {
             currentValue = target;
@@ -56,6 +56,16 @@ public class SmoothQuaternion
             currentValue = Quaternion.Slerp(currentValue, target, step / angle);
         }
         return currentValue;
+    }
+
+    /// <summary>
+    /// Degrees between two rotations, exact also for small angles, which Quaternion.Angle reads as 0
+    /// below about 0.16 degrees (so the rest would be jumped in one frame).
+    /// </summary>
+    private static float AngleBetween(Quaternion a, Quaternion b)
+    {
+        Quaternion d = Quaternion.Inverse(a) * b;
+        return 2f * Mathf.Atan2(Mathf.Sqrt(d.x * d.x + d.y * d.y + d.z * d.z), Mathf.Abs(d.w)) * Mathf.Rad2Deg;
     }
 
     /// <summary> Puts the rotation somewhere else; the turn rate is kept. </summary>
