@@ -122,7 +122,8 @@ public static class Host
 		Engine.Prefab(root, "Prefabs/TransitionPrefab");
 
 		GameObject worldText = Make("WorldText");
-		worldText.AddComponent<TextMesh>();
+		foreach (string line in new[] { "Titel", "OnderTitel" })
+			Make(line, worldText.transform).AddComponent<TextMesh>();
 		Engine.Prefab(worldText, "Prefabs/WorldText");
 	}
 

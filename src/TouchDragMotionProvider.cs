@@ -9,7 +9,7 @@ public class TouchDragMotionProvider : IMotionProvider {
     public float damp = 10, groundMaxAngleX = 35, skyMaxAngleX = 50;
     public Vector2 speed = new Vector2(0.3f, 0.3f);
 
-    Quaternion outputRotation;
+    Quaternion outputRotation = Quaternion.identity;
     
     bool mousIsDraging = false;
     TouchState mobileTapState = TouchState.idle;

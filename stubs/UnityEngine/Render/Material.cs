@@ -77,6 +77,12 @@ namespace UnityEngine
 
 		public void SetVector(string name, Vector4 value) { vectors[name] = value; }
 
+		public Vector4 GetVector(string name)
+		{
+			Vector4 value;
+			return vectors.TryGetValue(name, out value) ? value : default(Vector4);
+		}
+
 		public void SetTexture(string name, Texture value) { textures[name] = value; }
 
 		public Texture GetTexture(string name)
