@@ -108,8 +108,8 @@ public class CardUnlocker : MonoBehaviour {
         // Placing it first among its siblings draws the card behind the other children of the same
         // parent.
         displayedCard.transform.SetAsFirstSibling();
-        displayedCard.GetComponentInChildren<Image>().sprite = sprite;
         displayedCard.SetActive(true);
+        displayedCard.GetComponentInChildren<Image>().sprite = sprite;
         var rect = displayedCard.GetComponent<RectTransform>();
         rect.localPosition = card.GetComponent<RectTransform>().localPosition;
         rect.localScale = Vector3.zero;
