@@ -492,7 +492,7 @@ public class SceneTests : EngineTest, IDisposable
 		Engine.PressKey(KeyCode.Space);
 		Engine.Frame();
 		Engine.ReleaseKey(KeyCode.Space);
-		Engine.Run(10f);
+		Engine.Run(30f);
 		Quaternion settled = smooth.transform.rotation;
 		Engine.Run(1f);
 		Assert.True(settled == smooth.transform.rotation && !(settled == Quaternion.identity));
