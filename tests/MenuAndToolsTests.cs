@@ -257,15 +257,6 @@ public class MenuAndToolsTests : EngineTest, IDisposable
 		Assert.Equal(new[] { cards[1], cards[2] }, clicked);
 	}
 
-	static void Tap(float x, float y)
-	{
-		Engine.SetMousePosition(new Vector3(x, y, 0f));
-		Engine.PressMouse(0);
-		Engine.Frame();
-		Engine.ReleaseMouse(0);
-		Engine.Frame();
-	}
-
 	/// <summary>Taps with the given pause between them; the one at outsideIndex (if any) at the bottom-right corner.</summary>
 	static void Taps(int count, float pause, int outsideIndex, float insideY)
 	{

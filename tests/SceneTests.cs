@@ -67,15 +67,6 @@ public class SceneTests : EngineTest, IDisposable
 
 	static Transform Pivot(TALROVANCamRig rig) { return rig.transform.Find("HeadPivot"); }
 
-	static void Tap(float x, float y)
-	{
-		Engine.SetMousePosition(new Vector3(x, y, 0));
-		Engine.PressMouse(0);
-		Engine.Frame();
-		Engine.ReleaseMouse(0);
-		Engine.Frame();
-	}
-
 	static void Touch(float x, float y)
 	{
 		Engine.SetTouches(new Touch { position = new Vector2(x, y) });

@@ -35,14 +35,10 @@ namespace UnityEngine
 		}
 	}
 
-	public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-
 	public struct Touch
 	{
-		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 deltaPosition { get; set; }
-		public TouchPhase phase { get; set; }
 	}
 
 	public class Gyroscope
@@ -56,7 +52,7 @@ namespace UnityEngine
 	public static class Input
 	{
 		static readonly HashSet<int> buttons = new HashSet<int>(), buttonsDown = new HashSet<int>(), buttonsUp = new HashSet<int>();
-		static readonly HashSet<KeyCode> keys = new HashSet<KeyCode>(), keysDown = new HashSet<KeyCode>(), keysUp = new HashSet<KeyCode>();
+		static readonly HashSet<KeyCode> keysUp = new HashSet<KeyCode>();
 
 		public static Vector3 mousePosition { get; internal set; }
 		public static Touch[] touches { get; internal set; } = new Touch[0];
@@ -66,12 +62,9 @@ namespace UnityEngine
 		public static bool multiTouchEnabled { get; set; } = true;
 		public static bool simulateMouseWithTouches { get; set; } = true;
 
-		public static Touch GetTouch(int index) { return touches[index]; }
 		public static bool GetMouseButton(int button) { return buttons.Contains(button); }
 		public static bool GetMouseButtonDown(int button) { return buttonsDown.Contains(button); }
 		public static bool GetMouseButtonUp(int button) { return buttonsUp.Contains(button); }
-		public static bool GetKey(KeyCode key) { return keys.Contains(key); }
-		public static bool GetKeyDown(KeyCode key) { return keysDown.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return keysUp.Contains(key); }
 
 		internal static void SetButton(int button, bool down)
@@ -82,18 +75,17 @@ namespace UnityEngine
 
 		internal static void SetKey(KeyCode key, bool down)
 		{
-			if (down) { keys.Add(key); keysDown.Add(key); }
-			else { keys.Remove(key); keysUp.Add(key); }
+			if (!down) keysUp.Add(key);
 		}
 
 		internal static void EndFrame()
 		{
-			buttonsDown.Clear(); buttonsUp.Clear(); keysDown.Clear(); keysUp.Clear();
+			buttonsDown.Clear(); buttonsUp.Clear(); keysUp.Clear();
 		}
 
 		internal static void ResetState()
 		{
-			buttons.Clear(); keys.Clear(); EndFrame();
+			buttons.Clear(); EndFrame();
 			mousePosition = Vector3.zero;
 			touches = new Touch[0];
 			gyro = new Gyroscope();
@@ -142,13 +134,10 @@ namespace UnityEngine
 		public static bool HasKey(string key) { return values.ContainsKey(key); }
 		public static void DeleteKey(string key) { values.Remove(key); }
 		public static void DeleteAll() { values.Clear(); }
-		public static void Save() { }
 		public static int GetInt(string key, int defaultValue = 0) { return values.TryGetValue(key, out object v) && v is int i ? i : defaultValue; }
 		public static void SetInt(string key, int value) { values[key] = value; }
 		public static float GetFloat(string key, float defaultValue = 0f) { return values.TryGetValue(key, out object v) && v is float f ? f : defaultValue; }
 		public static void SetFloat(string key, float value) { values[key] = value; }
-		public static string GetString(string key, string defaultValue = "") { return values.TryGetValue(key, out object v) && v is string s ? s : defaultValue; }
-		public static void SetString(string key, string value) { values[key] = value; }
 	}
 
 	public static class Debug

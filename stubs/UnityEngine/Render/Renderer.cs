@@ -142,7 +142,6 @@ namespace UnityEngine
 	{
 		private Vector3[] verts = new Vector3[0];
 		private Vector3[] norms = new Vector3[0];
-		private Vector2[] uvs = new Vector2[0];
 		private int[] tris = new int[0];
 
 		public Mesh() { }
@@ -159,12 +158,6 @@ namespace UnityEngine
 		{
 			get { return (Vector3[])norms.Clone(); }
 			set { norms = (Vector3[])value.Clone(); }
-		}
-
-		public Vector2[] uv
-		{
-			get { return (Vector2[])uvs.Clone(); }
-			set { uvs = (Vector2[])value.Clone(); }
 		}
 
 		/// <summary>Setting the triangles recalculates the bounds, as in Unity.</summary>
@@ -186,20 +179,5 @@ namespace UnityEngine
 			bounds = new Bounds((min + max) * 0.5f, max - min);
 		}
 
-		/// <summary>Each vertex normal is the normalized sum of the face normals of its triangles.</summary>
-		public void RecalculateNormals()
-		{
-			Vector3[] n = new Vector3[verts.Length];
-			for (int i = 0; i + 2 < tris.Length; i += 3)
-			{
-				Vector3 a = verts[tris[i]], b = verts[tris[i + 1]], c = verts[tris[i + 2]];
-				Vector3 face = Vector3.Cross(b - a, c - a);
-				n[tris[i]] += face;
-				n[tris[i + 1]] += face;
-				n[tris[i + 2]] += face;
-			}
-			for (int i = 0; i < n.Length; i++) n[i] = n[i].normalized;
-			norms = n;
-		}
 	}
 }
