@@ -13,14 +13,12 @@ namespace UnityEngine
 		internal bool persistent;
 		internal bool isAsset;
 		internal bool live;
-		internal string sceneName;
 
 		public GameObject() : this("New Game Object") { }
 
 		public GameObject(string name, params Type[] components)
 		{
 			this.name = name;
-			sceneName = SceneManagement.SceneManager.GetActiveScene().name;
 			Engine.Register(this);
 			live = true;
 			transformComponent = (Transform)Engine.CreateComponent(this, components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform));
