@@ -10,10 +10,8 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class AppFlowTests : EngineTest, IDisposable
+public class AppFlowTests : EngineTest
 {
-	public void Dispose() => ScreenHelper.OverrideOrigionalScreenSizes(-1, -1, -1);
-
 	[Fact]
 	public void BootMakesOneSharedContextAndCapsTheFrameRate()
 	{

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using System.Threading;
 using UnityEngine;
 using UnityEngine.EventSystems;
@@ -10,22 +9,9 @@ using UnityEngine.UI;
 using Xunit;
 using Object = UnityEngine.Object;
 
-public class MenuAndToolsTests : EngineTest, IDisposable
+public class MenuAndToolsTests : EngineTest
 {
 	const string SceneryPath = "Benchmark/PerformanceScenery";
-
-	// The app's own statics last a whole session (process); each test is a fresh session.
-	public MenuAndToolsTests() { ResetSession(); }
-
-	public void Dispose() { ResetSession(); }
-
-	static void ResetSession()
-	{
-		typeof(IntroView).GetField("firstTimeThisSession", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, true);
-		typeof(BuildDetails).GetField("isLoaded", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-		typeof(PerformanceBenchmark).GetProperty("AverageFPSScore").SetValue(null, 0f);
-		ScreenHelper.OverrideOrigionalScreenSizes(-1, -1, -1);
-	}
 
 	/// <summary>Stands for the render cost of the benchmark's last camera and notes what each render showed.</summary>
 	class RenderProbe : MonoBehaviour

@@ -18,13 +18,11 @@ public class SceneTests : EngineTest, IDisposable
 	public SceneTests()
 	{
 		Console.SetOut(log);
-		ScreenHelper.OverrideOrigionalScreenSizes(-1, -1, -1);
 	}
 
 	public void Dispose()
 	{
 		Console.SetOut(console);
-		ScreenHelper.OverrideOrigionalScreenSizes(-1, -1, -1);
 		Assert.DoesNotContain("Exception", log.ToString());
 	}
 
