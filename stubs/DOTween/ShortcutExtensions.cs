@@ -126,25 +126,19 @@ namespace DG.Tweening
 
 		// Fades: only the alpha moves
 
-		public static Tweener DOFade(this Image target, float endValue, float duration)
+		public static Tweener DOFade(this Graphic target, float endValue, float duration)
 		{
-			float from = 0f;
-			return DOTween.Add(new Tweener(), target, duration, () => from = target.color.a, p =>
-			{
-				Color c = target.color;
-				c.a = Lerp(from, endValue, p);
-				target.color = c;
-			});
+			return FadeAlpha(target, endValue, duration, () => target.color, c => target.color = c);
 		}
 
-		public static Tweener DOFade(this Text target, float endValue, float duration)
+		static Tweener FadeAlpha(object target, float endValue, float duration, System.Func<Color> get, System.Action<Color> set)
 		{
 			float from = 0f;
-			return DOTween.Add(new Tweener(), target, duration, () => from = target.color.a, p =>
+			return DOTween.Add(new Tweener(), target, duration, () => from = get().a, p =>
 			{
-				Color c = target.color;
+				Color c = get();
 				c.a = Lerp(from, endValue, p);
-				target.color = c;
+				set(c);
 			});
 		}
 
@@ -170,13 +164,7 @@ namespace DG.Tweening
 
 		public static Tweener DOFade(this Material target, float endValue, string property, float duration)
 		{
-			float from = 0f;
-			return DOTween.Add(new Tweener(), target, duration, () => from = target.GetColor(property).a, p =>
-			{
-				Color c = target.GetColor(property);
-				c.a = Lerp(from, endValue, p);
-				target.SetColor(property, c);
-			});
+			return FadeAlpha(target, endValue, duration, () => target.GetColor(property), c => target.SetColor(property, c));
 		}
 
 		public static Tweener DOFloat(this Material target, float endValue, string property, float duration)
