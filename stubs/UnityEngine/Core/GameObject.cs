@@ -149,8 +149,9 @@ namespace UnityEngine
 		public static GameObject CreatePrimitive(PrimitiveType type)
 		{
 			var go = new GameObject(type.ToString());
-			go.AddComponent<MeshFilter>();
-			go.AddComponent<MeshRenderer>();
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { name = type.ToString() };
+			// Primitives come with the default material, as in Unity.
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard")) { name = "Default-Material" };
 			if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
 			else go.AddComponent<BoxCollider>();
 			return go;

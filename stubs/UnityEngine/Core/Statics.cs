@@ -43,9 +43,12 @@ namespace UnityEngine
 
 	public class Gyroscope
 	{
-		public bool enabled { get; set; }
+		Quaternion device = Quaternion.identity, last = Quaternion.identity;
+		bool on;
+		public bool enabled { get { return on; } set { if (on && !value) last = device; on = value; } }
 		public float updateInterval { get; set; }
-		public Quaternion attitude { get; internal set; } = Quaternion.identity;
+		/// <summary>Follows the device while enabled; a disabled gyroscope keeps its last attitude.</summary>
+		public Quaternion attitude { get { return on ? device : last; } internal set { device = value; } }
 		public Vector3 gravity { get; internal set; } = new Vector3(0f, -1f, 0f);
 	}
 

@@ -12,7 +12,10 @@ namespace UnityEngine
 
 		public Vector3 localPosition { get; set; } = Vector3.zero;
 
-		public Quaternion localRotation { get; set; } = Quaternion.identity;
+		private Quaternion rotationInParent = Quaternion.identity;
+
+		/// <summary>Kept normalized, as in Unity, so turns applied frame after frame do not drift its length.</summary>
+		public Quaternion localRotation { get { return rotationInParent; } set { rotationInParent = Quaternion.Normalized(value); } }
 
 		public Vector3 localScale { get; set; } = Vector3.one;
 

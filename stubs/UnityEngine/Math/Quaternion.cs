@@ -68,7 +68,7 @@ namespace UnityEngine
 			return a >= 360f ? 0f : a;
 		}
 
-		static Quaternion Normalized(Quaternion q)
+		internal static Quaternion Normalized(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
 			if (m < 1e-12f) return identity;

@@ -13,8 +13,11 @@ namespace UnityEngine
 		protected CanvasGroup() { }
 	}
 
+	public enum RenderMode { ScreenSpaceOverlay = 0, WorldSpace = 2 }
+
 	public class Canvas : Behaviour
 	{
+		public RenderMode renderMode { get; set; }
 		public Camera worldCamera { get; set; }
 		public float planeDistance { get; set; } = 100f;
 
