@@ -83,9 +83,9 @@ public class AnimatedLimbMagnifier : MonoBehaviour {
 			
 			// A magnitude above 1 extrapolates past the animated pose. For example, 2 doubles
 			// every offset from the start pose.
-			childBone.localPosition = Vector3.Lerp (this.identityLocalPosition[i], childBone.localPosition, this.magnitude);
-			childBone.localRotation = Quaternion.Lerp (this.identityLocalRotations[i], childBone.localRotation, this.magnitude);
-			childBone.localScale = Vector3.Lerp (this.identityLocalScale[i], childBone.localScale, this.magnitude);
+			childBone.localPosition = Vector3.LerpUnclamped (this.identityLocalPosition[i], childBone.localPosition, this.magnitude);
+			childBone.localRotation = Quaternion.LerpUnclamped (this.identityLocalRotations[i], childBone.localRotation, this.magnitude);
+			childBone.localScale = Vector3.LerpUnclamped (this.identityLocalScale[i], childBone.localScale, this.magnitude);
 		}
 		
 		// Adjust total leg length

@@ -232,8 +232,8 @@ public static partial class DebugHelper
         Vector3 position = colliderMatrix.GetPosition();
 
         // The largest axis scale wins, matching how a sphere collider grows under uneven scale.
-        // Scale 2 with radius 0.5 gives a size of 1, which is the radius rather than the diameter.
-        float diameter = Mathf.Max(bounding.x, Mathf.Max(bounding.y, bounding.z)) * collider.radius;
+        // Scale 2 with radius 0.5 gives a diameter of 2.
+        float diameter = Mathf.Max(bounding.x, Mathf.Max(bounding.y, bounding.z)) * collider.radius * 2f;
 
         return new Bounds(position, new Vector3(diameter, diameter, diameter));
     }

@@ -123,6 +123,7 @@ public class DinoTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
     {
         if (arTarget != null)
         {
+            arTarget.ToggleWobble(false);
             arTarget.OnTargetLost();
         }
 

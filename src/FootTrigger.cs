@@ -54,6 +54,7 @@ public class FootTrigger : MonoBehaviour {
 			return;
 			
 		}
+		ParticleDustParent.position = transform.position;
 		dust.Play ();
 	
 

@@ -84,12 +84,11 @@ public class GazeButtonAnimator : MonoBehaviour
         // Execute alphaFade tween on this gazeObject's materials
         if (meshRenderer.material != null)
         {
-            // Showing while not focused makes the listener interactable during the fade, then
-            // ReleaseGazeListener sets it non-interactable when the fade completes, so GazeCaster
-            // skips it until something sets Interactable again.
+            // Showing while not focused locks the listener during the fade, then
+            // ReleaseGazeListener makes it interactable again when the fade completes.
             if (forceLockedOnShow && state && listener != null && !listener.IsFocusing)
             {
-                listener.Interactable = true;
+                listener.Interactable = false;
 
                 // meshRenderer.material gives a per-renderer instance, so alpha and gaze
                 // percentage change only this button.
@@ -107,12 +106,12 @@ public class GazeButtonAnimator : MonoBehaviour
 
 
     /// <summary>
-    /// Makes the GazeListener non-interactable once the show tween has completed.
+    /// Makes the GazeListener interactable once the show tween has completed.
     /// </summary>
     private void ReleaseGazeListener()
     {
         if (listener != null)
-            listener.Interactable = false;
+            listener.Interactable = true;
     }
 
 

@@ -160,6 +160,7 @@ public class HamsterTalk : MonoBehaviour
 			// Falls back to "wow" when the list is empty or holds only empty entries.
 			this.triggerstring = "wow";
 		}
+		this.animator.SetTrigger(this.triggerstring);
 		if (this.VoiceClips != null && this.VoiceClips.Count > 0)
 		{
 			if (this.RandomizeAudioClips)
@@ -239,21 +240,21 @@ public class HamsterTalk : MonoBehaviour
 		}
 		if (this.talking)
 		{
-			// Set just before the gap test below, so Time.time minus lastSpecialTime is zero there
-			// and the test passes only when specialTimer is negative.
+			// Talking frames push the last special forward, so the look special below fires only
+			// once specialTimer seconds have passed without talking.
 			this.lastSpecialTime = Time.time;
-			if (this.TriggerObject != null && this.CameraPointer != null)
+		}
+		if (this.TriggerObject != null && this.CameraPointer != null)
+		{
+			Vector3 normalized = (this.TriggerObject.position - this.CameraPointer.position).normalized;
+			this.direction = Mathf.Abs(Vector3.Dot(normalized, this.CameraPointer.right));
+			this.dot = Vector3.Dot(normalized, this.CameraPointer.forward);
+			// dot is 1 when the trigger object is dead ahead of the camera; with
+			// TriggerDistance 0.05 it must be above 0.95, roughly within 18 degrees.
+			if (1f - this.dot < this.TriggerDistance && Time.time - this.lastSpecialTime > this.specialTimer)
 			{
-				Vector3 normalized = (this.TriggerObject.position - this.CameraPointer.position).normalized;
-				this.direction = Mathf.Abs(Vector3.Dot(normalized, this.CameraPointer.right));
-				this.dot = Vector3.Dot(normalized, this.CameraPointer.forward);
-				// dot is 1 when the trigger object is dead ahead of the camera; with
-				// TriggerDistance 0.05 it must be above 0.95, roughly within 18 degrees.
-				if (1f - this.dot < this.TriggerDistance && Time.time - this.lastSpecialTime > this.specialTimer)
-				{
-					this.PlaySpecial();
-					this.lastSpecialTime = Time.time;
-				}
+				this.PlaySpecial();
+				this.lastSpecialTime = Time.time;
 			}
 		}
 	}

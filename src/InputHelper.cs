@@ -5,7 +5,7 @@ using UnityEngine.UI;
 public static class InputHelper
 {
     /// <summary>
-    /// Turns every EventSystem object and every Button on or off together, so UI input is blocked
+    /// Turns every EventSystem component and every Button on or off together, so UI input is blocked
     /// or restored as one.
     /// </summary>
     public static void SetEventSystemState(bool state)
@@ -13,7 +13,7 @@ public static class InputHelper
         // First find all event systems
         var eventSystems = Object.FindObjectsOfType<EventSystem>();
         foreach (var es in eventSystems)
-            es.gameObject.SetActive(state);
+            es.enabled = state;
 
         // Then set al buttons to interactable
         var buttons = Object.FindObjectsOfType<Button>();

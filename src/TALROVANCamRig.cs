@@ -96,12 +96,6 @@ public class TALROVANCamRig : MonoBehaviour {
 	{
 		// camMode is never set before this, so the rig always starts in the enum's default mode.
 		SetCameraMode(camMode);
-
-		if(currentMotionProvider != null)
-		{
-			// Recentres the new provider on the pivot's starting rotation.
-			currentMotionProvider.SetIdentity(pivotTransform);
-		}
 	}
 	
 	public void SetCameraMode(CameraMode mode)
@@ -151,6 +145,12 @@ public class TALROVANCamRig : MonoBehaviour {
 		}
 		
 		camMode = mode;
+
+		if(currentMotionProvider != null)
+		{
+			// Recentres the new provider on the pivot's current rotation.
+			currentMotionProvider.SetIdentity(pivotTransform);
+		}
 	}
 	
 	public CameraMode GetCameraMode()

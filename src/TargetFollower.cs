@@ -113,8 +113,10 @@ public class TargetFollower : MonoBehaviour
 		var steerVelocity = offsetRotationAngle / deltatime;
 		
 		// Frames whose required turn rate exceeds steerMaxSpeed leave rotation, SteerAngle and
-		// MovementRotation untouched, and only forward movement is applied.
-		if (steerVelocity > steerMaxSpeed) 
+		// MovementRotation untouched, and only forward movement is applied. Quaternion.Angle reads
+		// a frame's small angle only to about a tenth of a percent, so a turn at exactly
+		// steerMaxSpeed, as the smoothed rotation gives once up to speed, is let through by 1%.
+		if (steerVelocity > steerMaxSpeed * 1.01f) 
 		{
 			// ignore calculation and keep the current rotation
 		} 

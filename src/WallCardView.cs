@@ -124,7 +124,7 @@ public class WallCardView : View
         audioListener = GetComponentInChildren<GazeAudioListener>();
         safariButton = ButtonGazeListener.GetComponent<WallCardButton>();
         // Only cards of the focused era play gaze audio.
-        if (audioListener != null) audioListener.enabled = MyEraIndex == FocusEraIndex;
+        if (audioListener != null) audioListener.Enabled = MyEraIndex == FocusEraIndex;
 
         // The safari button stays ungazeable until a zoom has settled.
         ButtonGazeListener.Interactable = false;
@@ -214,7 +214,7 @@ public class WallCardView : View
         }
 
         bool hasFocus = this.MyEraIndex == this.FocusEraIndex;
-        if (this.audioListener != null) this.audioListener.enabled = hasFocus;
+        if (this.audioListener != null) this.audioListener.Enabled = hasFocus;
         UpdateColliders(hasFocus);
     }
 
@@ -279,7 +279,7 @@ public class WallCardView : View
 
         if (audioListener != null)
         {
-            audioListener.enabled = false;
+            audioListener.Enabled = false;
         }
 
         isFocused = false; // Set focus state to false

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using HedgehogTeam.EasyTouch;
@@ -315,6 +316,7 @@ public class ARTests : EngineTest
 		Engine.Run(1f);
 		Track("Card_Brontosaurus", false);
 		Engine.Run(0.2f);
+		Assert.Equal(Vector3.one, Find("ARTarget").transform.localScale);
 		Card("Card_Brontosaurus").SetStatus(TrackableBehaviour.Status.DETECTED);
 		Engine.Run(1f);
 		Assert.False(D("Brontosaurus").IsUnlocked);
@@ -490,5 +492,28 @@ public class ARTests : EngineTest
 		Assert.True(Engine.RunUntil(() => offLook(eyes[0], new Vector3(90, 0, 180)) < 0.5f && offLook(neck, new Vector3(180, 90, 30)) < 0.5f, 60 * 6));
 		Assert.True(Quaternion.Angle(eyeRest, eyes[0].rotation) > 10);
 		Assert.True(Quaternion.Angle(neckRest, neck.rotation) > 10);
+	}
+
+	[Fact]
+	public void LookingAtItsTriggerObjectTheHamsterPlaysItsSpecialOnceSpecialTimerHasPassedSinceItTalked()
+	{
+		Host.Make("Camera").AddComponent<Camera>().gameObject.SetActive(true);
+		Transform toy = Host.Make("Toy").transform;
+		toy.position = new Vector3(0, 0, 5);
+		GameObject hamster = MakeHamster("Hamster");
+		Set(hamster.GetComponent<HamsterTalk>(), "TriggerObject", toy, "specialTimer", 3f, "Triggers", new List<string> { "jump" });
+		hamster.SetActive(true);
+		Animator animator = hamster.GetComponent<Animator>();
+
+		Engine.Run(2.8f);
+		Assert.False(animator.GetBool("jump"));
+		Engine.Run(0.3f);
+		Assert.True(animator.GetBool("jump") && hamster.GetComponent<AudioSource>().isPlaying);
+		animator.SetBool("jump", false);
+		// The second-long voice line, then specialTimer again.
+		Engine.Run(3.6f);
+		Assert.False(animator.GetBool("jump"));
+		Engine.Run(0.4f);
+		Assert.True(animator.GetBool("jump"));
 	}
 }

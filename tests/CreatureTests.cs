@@ -108,22 +108,33 @@ public class CreatureTests : EngineTest
 		else Assert.True(turn * yaw > 5f, "yaw " + yaw);
 	}
 
-	[Fact]
-	public void TargetFollowerWalksToTheProvidersPointWithSwingingTail()
+	/// <summary>A player at (0, 1, 0) turned to yaw, with a TargetProvider and an Enviroment wall 40 ahead, and an inactive
+	/// TargetFollower dino following the provider's point, which lies halfway to the wall.</summary>
+	static GameObject FollowerDino(float yaw, out TargetProvider provider, out BoxCollider wall, out Transform[] bones)
 	{
 		int env = LayerMask.NameToLayer("Enviroment");
-		Box(40, 1, 0).gameObject.layer = env;
 		GameObject player = Make("Player", null, 0, 1, 0);
-		player.transform.rotation = Quaternion.Euler(0, 90, 0);
-		var provider = player.AddComponent<TargetProvider>();
+		player.transform.rotation = Quaternion.Euler(0, yaw, 0);
+		wall = Box(0, 0, 0);
+		wall.gameObject.layer = env;
+		wall.transform.rotation = player.transform.rotation;
+		wall.transform.position = player.transform.rotation * new Vector3(0, 1, 40);
+		provider = player.AddComponent<TargetProvider>();
 		Engine.SetField(provider, "Player", player.transform);
 		Engine.SetField(provider, "LookAtPivot", player.transform);
 		Engine.SetField(provider, "enviromentLayer", (LayerMask)(1 << env));
 		player.SetActive(true);
-		GameObject dino = Dino(out TargetFollower follower, out Transform[] bones);
-		dino.transform.position = new Vector3(0, 0, -10);
+		GameObject dino = Dino(out TargetFollower follower, out bones);
 		Engine.SetField(follower, "targetProvider", provider);
 		Engine.SetField(follower, "enviromentLayer", (LayerMask)(1 << env));
+		return dino;
+	}
+
+	[Fact]
+	public void TargetFollowerWalksToTheProvidersPointWithSwingingTail()
+	{
+		GameObject dino = FollowerDino(90, out TargetProvider provider, out BoxCollider wall, out Transform[] bones);
+		dino.transform.position = new Vector3(0, 0, -10);
 		dino.SetActive(true);
 		float tail = 0, neck = 0;
 		Animate(dino, 120, i => { tail = Mathf.Min(tail, LocalYaw(bones[1])); neck = Mathf.Max(neck, LocalYaw(bones[2])); });
@@ -133,6 +144,23 @@ public class CreatureTests : EngineTest
 		float closest = float.MaxValue;
 		Animate(dino, 600, i => closest = Mathf.Min(closest, Vector3.Distance(dino.transform.position, new Vector3(19, 0, 0))));
 		Assert.True(closest < 0.5f, "came within " + closest);
+	}
+
+	[Fact]
+	public void TargetFollowerKeepsTurningAfterAPointThatCirclesIt()
+	{
+		GameObject dino = FollowerDino(0, out TargetProvider provider, out BoxCollider wall, out Transform[] bones);
+		Transform player = provider.transform;
+		dino.SetActive(true);
+		float farthest = 0;
+		// The wall, and with it the point halfway to it, circles the player once every two minutes.
+		Animate(dino, 3600, i =>
+		{
+			player.rotation = wall.transform.rotation = Quaternion.Euler(0, i * 3 * Dt, 0);
+			wall.transform.position = player.rotation * new Vector3(0, 1, 40);
+			if (i > 1200) farthest = Mathf.Max(farthest, Vector3.Distance(dino.transform.position + Vector3.up, provider.Position));
+		});
+		Assert.True(farthest < 8f, "strayed " + farthest + " from the point");
 	}
 
 	/// <summary>Frames with the Animator's root motion: Speed walks the walker forward, Direction turns it.</summary>
@@ -212,7 +240,8 @@ public class CreatureTests : EngineTest
 	public void DirectionalTriggerSteersAMoverOnlyWhileItIsInside()
 	{
 		GameObject gate = Make("Gate", null);
-		gate.transform.rotation = Quaternion.Euler(0, 90, 0);
+		// A little short of square to the walker, so the shorter way along the gate's axis is to the right.
+		gate.transform.rotation = Quaternion.Euler(0, 80, 0);
 		gate.AddComponent<BoxCollider>().size = new Vector3(10, 4, 10);
 		gate.AddComponent<ForceDirectionalMovementTrigger>();
 		gate.SetActive(true);
@@ -419,15 +448,16 @@ public class CreatureTests : EngineTest
 		Transform foot = Make("Foot", shin, 0, -1, 0).transform;
 		var magnifier = thigh.gameObject.AddComponent<AnimatedLimbMagnifier>();
 		magnifier.childBones = new[] { shin, foot };
-		magnifier.magnitude = 0.5f;
+		magnifier.magnitude = 2f;
 		body.SetActive(true);
 		Engine.Frame();
-		thigh.localRotation = Quaternion.Euler(40, 0, 0);
-		shin.localRotation = Quaternion.Euler(-20, 0, 0);
+		thigh.localRotation = Quaternion.Euler(10, 0, 0);
+		shin.localRotation = Quaternion.Euler(-5, 0, 0);
 		Engine.Frame();
 
-		Assert.Equal(20f, thigh.localEulerAngles.x, 2);
-		Assert.Equal(-10f, Mathf.DeltaAngle(0, shin.localEulerAngles.x), 2);
+		// Rotations are blended as quaternions, so twice the angle comes out a little short.
+		Assert.InRange(thigh.localEulerAngles.x, 19.9f, 20f);
+		Assert.InRange(Mathf.DeltaAngle(0, shin.localEulerAngles.x), -10f, -9.95f);
 		Assert.InRange(foot.position.y, -0.05f, 0.05f);
 	}
 
@@ -507,8 +537,10 @@ public class CreatureTests : EngineTest
 		Assert.True(animator.GetBool("DoSpecial"));
 		Assert.True(foot.GetComponent<AudioSource>().isPlaying, "footstep after the foot swung back and forth");
 
+		trigger.transform.localPosition = new Vector3(2, 0, 1);
 		foreach (string e in new[] { "Roar", "MakeSound", "DoStomp", "TriggerFrontLeftFoot", "Effect", "FXParticleInit" })
 			dino.SendMessage(e);
+		Assert.Equal(trigger.transform.position, footTrigger.ParticleDustParent.position);
 		Assert.Equal("roar", dino.GetComponent<AudioSource>().clip.name);
 		Assert.True(dino.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal("stomp", mouth.clip.name);

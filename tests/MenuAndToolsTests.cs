@@ -343,8 +343,11 @@ public class MenuAndToolsTests : EngineTest
 		var button = Host.Make("Button", canvas.transform).AddComponent<Button>();
 		canvas.SetActive(true);
 		InputHelper.SetEventSystemState(false);
-		Assert.False(ui.activeSelf);
+		Assert.Null(EventSystem.current);
 		Assert.False(button.interactable);
+		InputHelper.SetEventSystemState(true);
+		Assert.NotNull(EventSystem.current);
+		Assert.True(button.interactable);
 	}
 
 	[Theory]

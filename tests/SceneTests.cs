@@ -145,14 +145,16 @@ public class SceneTests : EngineTest, IDisposable
 	{
 		var head = Active("Head").AddComponent<CardboardHead>();
 		TALROVANCamRig rig = Rig(r => r.useGoogleCardboardGyroscope = cardboard);
+		// As InitializeDinoSafariCommand does once the safari has loaded.
+		rig.SetCameraMode(CameraMode.CamVR);
 		head.transform.rotation = Quaternion.Euler(0, 90, 0);
-		Engine.SetGyro(Quaternion.identity, Vector3.down);
+		Engine.SetGyro(Quaternion.Euler(90, 0, 0), Vector3.down);
 		Engine.Frame();
 
-		// A phone lying flat with its screen up has its back, and so the view, facing the floor.
-		AssertNear(cardboard ? Vector3.right : Vector3.down, Pivot(rig).forward);
+		// A phone tilted up from lying flat to upright has its back, and so the view, facing ahead.
+		AssertNear(cardboard ? Vector3.right : Vector3.forward, Pivot(rig).forward);
 		Assert.Equal(!cardboard, Input.gyro.enabled);
-		Assert.Equal(cardboard ? 1 : 0, Cardboard.SDK.RecenterCount);
+		Assert.Equal(cardboard ? 2 : 0, Cardboard.SDK.RecenterCount);
 	}
 
 	[Fact]
@@ -220,7 +222,9 @@ public class SceneTests : EngineTest, IDisposable
 		foreach (string anchor in new[] { "LeftEyeAnchor", "RightEyeAnchor" }) Host.Make(anchor, ovr.transform);
 		GameObject stereo = Host.Make("CenterEyeAnchor", ovr.transform);
 		stereo.AddComponent<Camera>();
+		stereo.tag = "MainCamera";
 		var oculus = stereo.AddComponent<OculusVRRenderEventDispatcher>();
+		oculus.DebugIdentifyEyes = true;
 		ovr.SetActive(true);
 		Engine.Frame();
 		seen.Clear();
@@ -462,6 +466,7 @@ public class SceneTests : EngineTest, IDisposable
 		var smooth = Host.Make("Smooth").AddComponent<SmoothQuaternionTest>();
 		var values = Host.Make("Values").AddComponent<SmoothValuesTest>();
 		foreach (GameObject go in new[] { gizmo, smooth.gameObject, values.gameObject }) go.SetActive(true);
+		Input.gyro.enabled = true;
 		Engine.SetGyro(Quaternion.Euler(10, 20, 30), new Vector3(0, -9.8f, 0));
 		Engine.Frame();
 		Assert.Equal(100000f, renderPositions.Last().x);
@@ -571,7 +576,10 @@ public class SceneTests : EngineTest, IDisposable
 
 		foreach (GameObject go in roots) go.SendMessage("OnDrawGizmos");
 		DebugHelper.DrawExclamation(Vector3.up, Color.red);
-		DebugHelper.DrawCollider(arena.GetComponentInChildren<SphereCollider>(), Color.white);
+		var rock = arena.GetComponentInChildren<SphereCollider>();
+		DebugHelper.DrawCollider(rock, Color.white);
+		rock.transform.localScale = Vector3.one * 2;
+		Assert.Equal(Vector3.one * 2, DebugHelper.GetSphereColliderBounds(rock).size);
 		foreach (var draw in new Action<Vector3, Quaternion, Vector3, Color, GameObject, float>[] { DebugHelper.DrawTorus, DebugHelper.DrawTube, DebugHelper.DrawCapsule, DebugHelper.DrawPlane })
 			draw(Vector3.zero, Quaternion.identity, Vector3.one, Color.white, null, 2f);
 	}

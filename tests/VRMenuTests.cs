@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using strange.extensions.context.impl;
 using UnityEngine;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using Xunit;
@@ -70,7 +71,6 @@ public class VRMenuTests : EngineTest
 		button.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Gaze"));
 		var animator = button.AddComponent<GazeButtonAnimator>();
 		Engine.SetField(animator, "meshRenderer", button.GetComponent<MeshRenderer>());
-		animator.forceLockedOnShow = false;
 		return button.GetComponent<GazeListener>();
 	}
 
@@ -97,6 +97,7 @@ public class VRMenuTests : EngineTest
 		button.AddComponent<BoxCollider>();
 		view.ButtonGazeListener = button.AddComponent<GazeListener>();
 		button.AddComponent<WallCardButton>();
+		card.AddComponent<GazeAudioListener>().GetComponent<AudioSource>().clip = AudioClip.Create("Focus", 4410, 1, 44100, false);
 		return Engine.Prefab(card, null);
 	}
 
@@ -172,6 +173,9 @@ public class VRMenuTests : EngineTest
 		Assert.Equal(0f, Find("eraIcon_Jura").transform.position.x, 1);
 		Assert.Equal(1f, Find("eraIcon_Jura").GetComponent<CanvasGroup>().alpha, 2);
 		Assert.Equal(0f, Find("eraIcon_Krijt").GetComponent<CanvasGroup>().alpha);
+		// Only cards of the focused era play gaze audio.
+		foreach (Transform card in new[] { trex, bronto }) card.GetComponent<GazeListener>().TakeFocus();
+		Assert.Equal(new[] { false, true }, new[] { trex, bronto }.Select(c => c.GetComponent<AudioSource>().isPlaying));
 
 		Look(Find("Prev").transform.position);
 		Engine.Run(1.2f);
@@ -356,6 +360,33 @@ public class VRMenuTests : EngineTest
 		MakeEye();
 
 		Engine.Run(seconds);
+		Assert.Equal(fires, count);
+	}
+
+	[Theory]
+	[InlineData(0f, true, 1)]
+	[InlineData(3f, true, 0)]
+	[InlineData(0f, false, 0)]
+	public void UIListenerAtTheScreenCentreTakesFocusThroughAnEnabledRaycaster(float x, bool raycasterOn, int fires)
+	{
+		Host.Make("EventSystem").AddComponent<EventSystem>().gameObject.SetActive(true);
+		GameObject canvas = Ui("Canvas", null);
+		canvas.AddComponent<Canvas>().renderMode = RenderMode.WorldSpace;
+		canvas.AddComponent<GraphicRaycaster>().enabled = raycasterOn;
+		GameObject button = Ui("Button", canvas.transform);
+		button.transform.position = new Vector3(x, 0, 10);
+		((RectTransform)button.transform).sizeDelta = new Vector2(2, 2);
+		button.AddComponent<Image>();
+		var listener = button.AddComponent<GazeListener>();
+		int count = 0;
+		listener.GazeInSignal.AddListener(() => count++);
+		canvas.SetActive(true);
+		MakeEye();
+		eye.tag = "MainCamera";
+		eye.gameObject.AddComponent<Camera>();
+
+		Engine.Run(1.1f);
+		Assert.Same(fires == 1 ? listener : null, eye.CurrentListener);
 		Assert.Equal(fires, count);
 	}
 
