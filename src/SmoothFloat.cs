@@ -68,16 +68,4 @@ public class SmoothFloat
         }
         return currentValue;
     }
-
-    /// <summary> Puts the value somewhere else; the velocity is kept. </summary>
-    public void SetCurrentValue(float value)
-    {
-        currentValue = value;
-    }
-
-    /// <summary> Units per second, signed; 0 once resting on the target. </summary>
-    public float GetCurrentVelocity()
-    {
-        return currentVelocity;
-    }
 }

@@ -73,10 +73,4 @@ public class SmoothQuaternion
     {
         currentValue = value;
     }
-
-    /// <summary> Turn rate in degrees per second; 0 once resting on the target. </summary>
-    public float GetCurrentVelocity()
-    {
-        return currentSpeed;
-    }
 }

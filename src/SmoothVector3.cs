@@ -63,12 +63,6 @@ public class SmoothVector3
         return currentValue;
     }
 
-    /// <summary> Puts the value somewhere else; the velocity is kept. </summary>
-    public void SetCurrentValue(Vector3 value)
-    {
-        currentValue = value;
-    }
-
     /// <summary> Units per second; zero once resting on the target. </summary>
     public Vector3 GetCurrentVelocity()
     {
