@@ -127,9 +127,7 @@ public class AudioBehavior : MonoBehaviour
         if(ParticleSample != null)
             PS = ParticleSample.GetComponent<ParticleSystem>();
         SpatialSounds = false;
-        // With no mouth or body object assigned, sources go on this object. If both fall back, the
-        // mouth and heartbeat share one AudioSource, because the heartbeat's InitAudio would add a
-        // second one that GetComponent never returns.
+        // With no mouth or body object assigned, sources go on this object.
         if (Mouth == null)
             Mouth = this.gameObject;
         if (BodyCentre == null)
@@ -174,8 +172,7 @@ public class AudioBehavior : MonoBehaviour
             {
                 // The heartbeat's far falloff is half of BeatFalloffFar, so with 100 it fades to
                 // silence at 50 units.
-                InitAudio(BodyCentre, BeatFalloffNear, BeatFalloffFar*.5f, BeatGain,0.8f);
-                AudioSource a = BodyCentre.GetComponent<AudioSource>();
+                AudioSource a = InitAudio(BodyCentre, BeatFalloffNear, BeatFalloffFar*.5f, BeatGain,0.8f);
                 a.clip = Heartbeat;
                 a.loop = true;
                 a.Play();
@@ -205,9 +202,10 @@ public class AudioBehavior : MonoBehaviour
     /// <summary>
     /// Every source is fully 3D with linear falloff between near and far, and doppler is turned off
     /// so that fast limbs do not bend the pitch. Each call adds a new AudioSource, so calling it
-    /// twice on one object leaves a second source that GetComponent will not pick.
+    /// twice on one object leaves a second source that GetComponent will not pick; it returns the
+    /// source it added.
     /// </summary>
-    void InitAudio(GameObject source,float near,float far,float gain,float volume)
+    AudioSource InitAudio(GameObject source,float near,float far,float gain,float volume)
     {
         AudioSource a = source.AddComponent<AudioSource>();
         a.rolloffMode = AudioRolloffMode.Linear;
@@ -216,6 +214,7 @@ public class AudioBehavior : MonoBehaviour
         a.spatialBlend = 1f;
         a.dopplerLevel = 0;
         a.volume = volume;
+        return a;
     }   
 
 
@@ -382,8 +381,8 @@ public class AudioBehavior : MonoBehaviour
         
     }
     /// <summary>
-    /// This always spawns particles at the front left foot's first child, and it needs StompRef.
-    /// StompRef only exists when a Stomp clip was set at Start.
+    /// This always spawns particles at the front left foot's first child. StompRef only exists
+    /// when a Stomp clip was set at Start; without one no stomp sound plays.
     /// </summary>
     void Impact()
     {
@@ -395,6 +394,8 @@ public class AudioBehavior : MonoBehaviour
                 ParticleSample.transform.position = t.position;
                 PS.Play();
             }
+            if (StompRef == null)
+                return;
             AudioSource s = StompRef.GetComponent<AudioSource>();
             s.clip = Stomp;
             if (s.clip == null)

@@ -88,9 +88,8 @@ public class FollowSpineWalker : MonoBehaviour {
 	}
 
 	void AnimateNeckNode(int idx) {
-		// t runs from 0 at the first node to 1 at the last. A neck with a single node divides 0 by
-		// 0, which gives NaN.
-		float t = (float)idx / (float)(neckNodes.Length-1);
+		// t runs from 0 at the first node to 1 at the last; a single node counts as the first.
+		float t = neckNodes.Length > 1 ? (float)idx / (float)(neckNodes.Length-1) : 0f;
 		Vector3 euler = neckNodes[idx].eulerAngles;
 		neckNodes[idx].eulerAngles = new Vector3(
 			euler.x,

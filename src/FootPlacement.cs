@@ -146,31 +146,31 @@ public class FootPlacement : MonoBehaviour {
 			if(!FootDownLeft){
 				// Free foot follows the animation at rate Smoothness, e.g. 5 * 0.016 s = 0.08 of
 				// the remaining gap per frame.
-				IKTargetLinksVoor.position = Vector3.Slerp(IKTargetLinksVoor.position,LeftRelativePos,Smoothness*Time.smoothDeltaTime) ;
+				IKTargetLinksVoor.position = Vector3.Lerp(IKTargetLinksVoor.position,LeftRelativePos,Smoothness*Time.smoothDeltaTime) ;
 				LeftTargetStifness = 0;
 				addit = 1;
 			}
 			if(FootDownLeft){
 				// Planted foot converges five times faster, so it settles on the stored point
 				// within a few frames.
-				IKTargetLinksVoor.position = Vector3.Slerp(IKTargetLinksVoor.position, leftpos,Smoothness*5*Time.smoothDeltaTime) ;
+				IKTargetLinksVoor.position = Vector3.Lerp(IKTargetLinksVoor.position, leftpos,Smoothness*5*Time.smoothDeltaTime) ;
 				// addit and addit2 scale the weight blend: blending in (4) is four times faster
 				// than blending out (1).
 				addit = 4;
 				LeftTargetStifness = 1;
 				if(PlaceAtExactHeight){
-					// Height is forced after the slerp so the pinned target never drifts off the
+					// Height is forced after the lerp so the pinned target never drifts off the
 					// exact placement plane.
 					IKTargetLinksVoor.position = new Vector3(IKTargetLinksVoor.position.x,ExactPlacementHeight,IKTargetLinksVoor.position.z);
 				}
 			}
 			if(!FootDownRight){
-				IKTargetRechtsVoor.position = Vector3.Slerp(IKTargetRechtsVoor.position,RightRelativePos,Smoothness*Time.smoothDeltaTime) ;
+				IKTargetRechtsVoor.position = Vector3.Lerp(IKTargetRechtsVoor.position,RightRelativePos,Smoothness*Time.smoothDeltaTime) ;
 				RightTargetStifness = 0;
 				addit2 = 1;
 			}
 			if(FootDownRight){
-				IKTargetRechtsVoor.position = Vector3.Slerp(	IKTargetRechtsVoor.position,rightpos, Smoothness*5*Time.smoothDeltaTime) ;
+				IKTargetRechtsVoor.position = Vector3.Lerp(	IKTargetRechtsVoor.position,rightpos, Smoothness*5*Time.smoothDeltaTime) ;
 				addit2 = 4;
 				RightTargetStifness = 1;
 				if(PlaceAtExactHeight){

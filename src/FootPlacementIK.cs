@@ -351,7 +351,7 @@ public class FootPlacementIK : MonoBehaviour
 
         // Rotates the upper leg by the difference between aiming at the current foot and aiming at
         // the locked point.
-        Quaternion upperLegIKRot = upperLeg.rotation * (orientationCurrent * Quaternion.Inverse(orientationLocked));
+        Quaternion upperLegIKRot = (orientationLocked * Quaternion.Inverse(orientationCurrent)) * upperLeg.rotation;
 
         Debug.DrawLine(upperLeg.position, touchDownRayHitpoint, Color.yellow);
 

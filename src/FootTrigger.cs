@@ -16,12 +16,17 @@ public class FootTrigger : MonoBehaviour {
 	public bool FootDown;
 	Vector3 TargetPosition;
 	float targetstifness;
+	float pitch;
+	float volume;
 	// Use this for initialization
 	void Start () {
 		audioSource = GetComponent<AudioSource>();
+		pitch = audioSource.pitch;
+		volume = audioSource.volume;
 		// Unparents the dust holder so the dust stays where the foot landed instead of moving with
 		// the leg.
-		ParticleDustParent.parent = null;
+		if (ParticleDustParent != null)
+			ParticleDustParent.parent = null;
 
 	}
 	
@@ -63,14 +68,10 @@ public class FootTrigger : MonoBehaviour {
 	void PlaySound(){
 
 
-		float pitch = audioSource.pitch;
-		float volume = audioSource.volume;
-		// Pitch and volume get a random offset of up to 0.6 either way for this one step, then are
-		// restored so the offsets never build up across steps.
+		// Pitch and volume get a random offset of up to 0.6 either way for this one step, from
+		// the values at Start, so the offsets never build up across steps.
 		audioSource.pitch = pitch + Random.Range(-.6f,.6f);
 		audioSource.volume = volume + Random.Range(-.6f,.6f);
 		audioSource.Play();
-		audioSource.pitch = pitch;
-		audioSource.volume = volume;
 	}
 }

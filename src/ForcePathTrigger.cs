@@ -84,7 +84,9 @@ public class ForcePathTrigger : MonoBehaviour {
 		int i = activeProviders.Count;
 		if (i > 0) {
 			while (--i > -1) {
-				if (activeProviders[i].CheckEndOfState()) {
+				// A provider destroyed with its creature is dropped.
+				if (activeProviders[i] == null) activeProviders.RemoveAt(i);
+				else if (activeProviders[i].CheckEndOfState()) {
 					MoveToTarget mover = activeProviders[i].gameObject.GetComponentInParent<MoveToTarget>();
 					// A provider whose mover is gone stays in the list and is checked again on
 					// every frame.

@@ -348,7 +348,7 @@ public class FreerangeFollower : MonoBehaviour {
 		colliders =  Physics.OverlapSphere (this.transform.TransformPoint (MAX_DISTANCE*0.5f, 0, 0), collisionSphereScale);
 		if (colliders.Length == 0)
 		{
-			return this.transform.TransformPoint (MAX_DISTANCE*1f, 0, 0);
+			return this.transform.TransformPoint (MAX_DISTANCE*0.5f, 0, 0);
 		}
 		colliders =  Physics.OverlapSphere (this.transform.TransformPoint (MAX_DISTANCE*-0.5f, 0, 0), collisionSphereScale);
 		if (colliders.Length == 0)
@@ -365,7 +365,7 @@ public class FreerangeFollower : MonoBehaviour {
 		int distance=999;
 		RaycastHit raycastHit;
 
-		Ray ray = new Ray (transform.position,transform.position + transform.rotation * direction * distance);
+		Ray ray = new Ray (transform.position,transform.rotation * direction * distance);
 
 		if (Physics.SphereCast (ray, 20f,out raycastHit) && ((int)enviromentLayer == ((int)enviromentLayer | (1 << raycastHit.transform.gameObject.layer))) && raycastHit.distance < distance) {
 			return raycastHit;
@@ -489,8 +489,8 @@ public class FreerangeFollower : MonoBehaviour {
 	}
 
 	private void AnimateNeckNode(int idx){
-		// With a single neck node this divides zero by zero, giving NaN.
-		float progress = (float)idx / (float)(neckNodes.Length - 1);
+		// Runs from 0 at the first node to 1 at the last; a single node counts as the first.
+		float progress = neckNodes.Length > 1 ? (float)idx / (float)(neckNodes.Length - 1) : 0f;
 		Vector3 previousRot = neckNodes[idx].eulerAngles;
 		neckNodes[idx].eulerAngles = new Vector3(previousRot.x, previousRot.y + springResult2 * Mathf.Lerp(neckNearFollowSpeed, neckFarFollowSpeed, progress), previousRot.z);
 	}

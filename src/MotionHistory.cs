@@ -95,17 +95,18 @@ public class MotionHistory
             {
                 forward = Vector3.zero;
                 float maxTime = Time.realtimeSinceStartup - forwardVelocityTimespan / speed;
+                int steps = 0;
                  
                 for (int i = 1; i < size; i++)
                 {
                     if (history[i].time > maxTime)
                     {
                         forward += (history[i].position - history[i - 1].position).normalized;
+                        steps++;
                     }
                 }
-                // Divides by all samples, including ones skipped by the window, so the result is
-                // not unit length.
-                forward /= size;
+                // Divides by the steps counted in the window; with none, forward stays zero.
+                forward /= Mathf.Max(steps, 1);
             }
         }
     }
@@ -133,17 +134,15 @@ public class MotionHistory
                 {
                     if (hit == false)
                     {
-                        timeStart = fixedHistory.time;
+                        timeStart = history[i - 1].time;
                         hit = true;
                     }
 
                     // Sums consecutive steps, so the total equals the last position minus the one
-                    // before the first in-window sample.
+                    // before the first in-window sample, whose time starts the divisor.
                     averageVelocity += (history[i].position - history[i - 1].position);
                 }
             }
-            // With only one in-window sample the divisor is zero and the result is infinite or
-            // NaN.
             averageVelocity /= (history[history.Count - 1].time - timeStart);
         }
         return averageVelocity;

@@ -36,6 +36,13 @@ public class NavMeshTargetProvider : MonoBehaviour, IPathTargetProvider
 		navAgentTrans.position = myTransform.position;
 	}
 	
+	void OnDestroy()
+	{
+		// The agent's own GameObject goes with its creature.
+		if(navAgent != null)
+			Destroy(navAgent.gameObject);
+	}
+	
 	
 	/// <summary>
 	/// Returns false when no nav mesh point lies within navMeshSampleDistance. The agent is placed
@@ -51,7 +58,7 @@ public class NavMeshTargetProvider : MonoBehaviour, IPathTargetProvider
 		{
 			navAgentTarget = navMeshHit.position;
 			navAgentTrans.position = myTransform.position + (targetPosition - myTransform.position).normalized * navAgentMinDist;
-			navAgent.SetDestination(targetPosition);
+			navAgent.SetDestination(navAgentTarget);
 			return true;
 		}
 		return false;

@@ -27,8 +27,8 @@ public class SpecialBehavior : MonoBehaviour
     void Start()
     {
         animator = this.GetComponent<Animator>();
-        // A negative time, so the first special is not blocked by specialTimer.
-        lastSpecialTime = Time.time * -3;
+        // One cooldown before the clock's start, so the first special is not blocked by specialTimer.
+        lastSpecialTime = -specialTimer;
     }
     void PlaySpecial()
     {

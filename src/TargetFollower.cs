@@ -170,7 +170,7 @@ public class TargetFollower : MonoBehaviour
 	private bool HasCollision()
 	{
 		RaycastHit hit;
-		var leftRay = new Ray(movementReference.transform.position, movementReference.transform.position + movementReference.transform.rotation * Vector3.left * MAX_DISTANCE);
+		var leftRay = new Ray(movementReference.transform.position, movementReference.transform.rotation * Vector3.left * MAX_DISTANCE);
 		if(Physics.Raycast(leftRay, out hit))
 		{
 			// Only hits on enviromentLayer within MAX_DISTANCE count as collisions.
@@ -199,7 +199,7 @@ public class TargetFollower : MonoBehaviour
 	{
 		var defaultDistance = 99999;
 		RaycastHit hit;
-		var ray = new Ray(movementReference.transform.position, movementReference.transform.position + movementReference.transform.rotation * direction * defaultDistance);
+		var ray = new Ray(movementReference.transform.position, movementReference.transform.rotation * direction * defaultDistance);
 		if(Physics.Raycast(ray, out hit))
 		{
 			int hitObjectMask = 1 << hit.transform.gameObject.layer;

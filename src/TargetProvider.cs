@@ -17,7 +17,7 @@ public class TargetProvider : MonoBehaviour
 	void Update () 
 	{
 		RaycastHit hit;
-		var ray = new Ray(LookAtPivot.transform.position, LookAtPivot.transform.position + Player.transform.forward * 999f);
+		var ray = new Ray(LookAtPivot.transform.position, Player.transform.forward * 999f);
 		if(Physics.Raycast(ray, out hit, Mathf.Infinity, enviromentLayer))
 		{
 			var maxDist = hit.point - LookAtPivot.transform.position;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 using Xunit;
 
@@ -163,6 +164,42 @@ public class CreatureTests : EngineTest
 		Assert.True(farthest < 8f, "strayed " + farthest + " from the point");
 	}
 
+	[Fact]
+	public void TargetFollowerAwayFromTheOriginMakesForTheFarWallWhenOneIsOnItsLeft()
+	{
+		GameObject dino = FollowerDino(0, out TargetProvider provider, out BoxCollider wall, out _);
+		Vector3 away = new Vector3(300, 0, 0);
+		provider.transform.position += away;
+		wall.transform.position += away;
+		BoxCollider left = Box(295, 1, 10);
+		left.size = new Vector3(1, 4, 60);
+		left.gameObject.layer = wall.gameObject.layer;
+		dino.transform.position = away + new Vector3(0, 0, 10);
+		dino.SetActive(true);
+		float farthest = 0;
+		Animate(dino, 1200, i => farthest = Mathf.Max(farthest, dino.transform.position.z));
+
+		Assert.True(Vector3.Distance(away + new Vector3(0, 1, 19), provider.Position) < 0.05f, "halfway to the wall: " + provider.Position);
+		Assert.True(farthest > 30f, "came to " + farthest);
+	}
+
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void ASingleNodeNeckLeadsIntoTheTurn(bool freerange)
+	{
+		Transform[] bones;
+		GameObject dino = freerange ? Dino(out FreerangeFollower _, out bones) : FollowerDino(90, out _, out _, out bones);
+		if (freerange) dino.GetComponent<FreerangeFollower>().target = Make("Target", null, 1000, 0, 1000).transform;
+		else dino.transform.position = new Vector3(0, 0, -10);
+		Engine.SetField(freerange ? (object)dino.GetComponent<FreerangeFollower>() : dino.GetComponent<FollowSpineWalker>(), "neckNodes", new[] { bones[2] });
+		dino.SetActive(true);
+		float neck = 0;
+		Animate(dino, 120, i => neck = Mathf.Max(neck, LocalYaw(bones[2])));
+
+		Assert.True(neck > 0.1f, "neck " + neck);
+	}
+
 	/// <summary>Frames with the Animator's root motion: Speed walks the walker forward, Direction turns it.</summary>
 	static void Walk(MoveToTarget walker, float seconds, Action<Animator> afterFrame = null)
 	{
@@ -292,6 +329,7 @@ public class CreatureTests : EngineTest
 
 		Assert.Equal(averageX, position.x, 3);
 		Assert.Equal(Vector3.right, forward);
+		Assert.Equal(60f, history.GetAverageVelocity().x, 1);
 	}
 
 	[Theory]
@@ -417,8 +455,11 @@ public class CreatureTests : EngineTest
 		Assert.Equal(0.4f, left[2].position.z, 2);
 	}
 
-	[Fact]
-	public void FootPlacementIKLocksTheFootOnTheGroundUntilItIsLifted()
+	[Theory]
+	[InlineData(0f, 1f)]
+	[InlineData(0f, -1f)]
+	[InlineData(1f, 0f)]
+	public void FootPlacementIKLocksTheFootOnTheGroundUntilItIsLifted(float x, float z)
 	{
 		Box(0, -2, 0);
 		GameObject body = Make("Body", null);
@@ -430,11 +471,13 @@ public class CreatureTests : EngineTest
 		Engine.SetField(ik, "foot", leg[2]);
 		body.SetActive(true);
 		Animate(body, 30);
-		Animate(body, 60, i => body.transform.position += new Vector3(0, 0, 0.005f));
+		Animate(body, 60, i => body.transform.position += new Vector3(x, 0, z) * 0.005f);
 
+		Assert.InRange(leg[2].position.x, -0.05f, 0.05f);
 		Assert.InRange(leg[2].position.z, -0.05f, 0.05f);
 		Assert.InRange(leg[2].position.y, 0f, 0.1f);
 		Animate(body, 60, i => body.transform.position += new Vector3(0, 0.02f, 0));
+		Assert.Equal(body.transform.position.x, leg[2].position.x, 2);
 		Assert.Equal(body.transform.position.z, leg[2].position.z, 2);
 	}
 
@@ -546,7 +589,7 @@ public class CreatureTests : EngineTest
 		Assert.Equal("stomp", mouth.clip.name);
 		Assert.True(mouth.isPlaying && feetDust.isPlaying && footTrigger.dust.isPlaying && fx.FXparticlesystem.isPlaying);
 		Assert.True(trigger.GetComponent<AudioSource>().isPlaying);
-		Assert.Equal(1f, trigger.GetComponent<AudioSource>().pitch);
+		Assert.InRange(Mathf.Abs(trigger.GetComponent<AudioSource>().pitch - 1f), 0.001f, 0.6f);
 		Assert.True(splash.isPlaying);
 		Assert.Equal(new Vector3(0.9f, -0.5f, 3), splash.transform.position);
 
@@ -554,5 +597,29 @@ public class CreatureTests : EngineTest
 		Engine.Run(2.5f);
 		Assert.Equal(Quaternion.identity, camera.transform.rotation);
 		Assert.Equal(0f, animator.GetFloat("Walk"));
+	}
+
+	[Fact]
+	public void AudioBehaviorWithoutMouthOrBodyKeepsItsHeartbeatAndStompsWithoutAClip()
+	{
+		GameObject dino = Make("Dino", null);
+		var sounds = dino.AddComponent<AudioBehavior>();
+		sounds.VocalSoundsAvailable = sounds.BodySoundsAvailable = true;
+		AudioClip beat = Clip("beat"), roar = Clip("roar");
+		Engine.SetField(sounds, "Heartbeat", beat);
+		Engine.SetField(sounds, "Roars", new List<AudioClip> { roar });
+		dino.SetActive(true);
+		Engine.Frame();
+		var log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try { dino.SendMessage("Roar"); dino.SendMessage("Impact"); }
+		finally { Console.SetOut(console); }
+		Engine.Run(2);
+
+		AudioSource[] sources = dino.GetComponents<AudioSource>();
+		Assert.Contains(sources, s => s.clip == beat && s.loop && s.isPlaying);
+		Assert.Contains(sources, s => s.clip == roar && !s.loop && !s.isPlaying);
+		Assert.DoesNotContain("Exception", log.ToString());
 	}
 }
