@@ -63,6 +63,7 @@ public class DinoTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
         if (TestCurrentState())
         {
             // The string form is used so StopCoroutine by the same name can cancel it.
+            StopCoroutine("HandleTrackingFoundDelayed");
             StartCoroutine("HandleTrackingFoundDelayed");
         }
         else

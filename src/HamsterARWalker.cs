@@ -116,7 +116,7 @@ public class HamsterARWalker : MonoBehaviour {
         // Taps are ignored while the animator plays anything but idle or run.
         if (!this.CheckIsBusy() && this.cam != null && Input.GetMouseButtonUp(0)) {
             RaycastHit hit;
-            if (Physics.Raycast(this.cam.ScreenPointToRay(Input.mousePosition), out hit)) {
+            if (Physics.Raycast(this.cam.ScreenPointToRay(Input.mousePosition), out hit, Mathf.Infinity, this.raycastMask)) {
                 if (this.isWalking) {
 
                     // go to new point
@@ -187,6 +187,7 @@ public class HamsterARWalker : MonoBehaviour {
 
         // start walking
         this.isWalking = true;
+        this.lastMovementTimestamp = -1;
 
         // anim for hide object pop
         if (this.hideObject != null) {

@@ -71,6 +71,7 @@ public class HamsterGesturePoser : MonoBehaviour
         // hamster is already gone.
         GameObject resource = hamsterPrefabs[idx];
         hamsterGO = Instantiate(resource) as GameObject;
+        myRenderer = hamsterGO.GetComponentInChildren<Renderer>();
         talkComp = hamsterGO.GetComponentInChildren<HamsterTalk>();
         if(talkComp != null)
         {
@@ -305,7 +306,7 @@ public class HamsterGesturePoser : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Tests the renderer found at Start; with no renderer or camera every position counts as
+    /// Tests the current hamster's renderer; with no renderer or camera every position counts as
     /// visible.
     /// </summary>
     bool IsVisible()

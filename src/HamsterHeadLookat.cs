@@ -25,7 +25,9 @@ public class HamsterHeadLookat : MonoBehaviour {
 
 	void OnEnable ()
     {
-        // The loop stops once the component is disabled, and each enable starts a new loop.
+        // The loop ends after its wait once the component is disabled, and each enable stops the
+        // old loop before starting a new one.
+        StopAllCoroutines();
         StartCoroutine(ChangeRndToggle());
     }
 
@@ -61,6 +63,7 @@ public class HamsterHeadLookat : MonoBehaviour {
         // "HamsterCam", then the Vuforia camera, then the main camera.
         if (camTrans == null || !camTrans.gameObject.activeInHierarchy)
         {
+            camTrans = null;
             GameObject go = GameObject.Find("HamsterCam");
             Camera hamsterCam = null;
             if (go != null)

@@ -9,6 +9,7 @@ public class HamsterSelector : MonoBehaviour {
     [SerializeField] private RectTransform scanHintContainer;
     [SerializeField] private int maxHamsters = 3;
     private Vector2 selectorIdentPos;
+    private Vector2 hintIdentPos;
     private int currentHamsterIdx;
 
     private HamsterTrackableEventHandler currentTrackableEventHandler;
@@ -29,6 +30,8 @@ public class HamsterSelector : MonoBehaviour {
         // position.
         uiGroupRect.anchoredPosition += new Vector2(300, 0);
         SetButtons(false);
+        if (scanHintContainer != null)
+            hintIdentPos = scanHintContainer.anchoredPosition;
 
         orderedPortraits = new RectTransform[portraits.Length];
         for (int i = 0; i < portraits.Length; i++)
@@ -56,9 +59,9 @@ public class HamsterSelector : MonoBehaviour {
         {
             if (scanHintContainer != null)
             {
-                Vector2 initHintPos = scanHintContainer.anchoredPosition;
-                // The hint is pushed 500 down and then tweened back up to where it started.
-                scanHintContainer.anchoredPosition -= new Vector2(0, 500);
+                Vector2 initHintPos = hintIdentPos;
+                // The hint is put 500 below its place at Start and then tweened back up to it.
+                scanHintContainer.anchoredPosition = initHintPos - new Vector2(0, 500);
                 scanHintContainer.DOAnchorPos(initHintPos, 1f).SetDelay(2f);
             }
         }

@@ -134,7 +134,6 @@ public class ARTests : EngineTest
 			card.AddComponent<HamsterRepeatIntro>();
 			GameObject poser = Host.Make("Poser", setup.transform);
 			poser.transform.position = new Vector3(0, 0, 5);
-			Host.Make("Marker", poser.transform).AddComponent<MeshRenderer>();
 			Set(poser.AddComponent<HamsterGesturePoser>(), "cam", cams[1].GetComponent<Camera>(), "hamsterPrefabs", hamsterPrefabs, "hamsterOrientation", Vector3.zero);
 			GameObject tutorial = Host.Make("HamsterTutorial", root.transform);
 			Host.Make("Group", tutorial.transform).AddComponent<CanvasGroup>();
@@ -401,6 +400,23 @@ public class ARTests : EngineTest
 	}
 
 	[Fact]
+	public void HidingAndShowingTheSelectorAgainBringsTheScanHintBackToItsPlace()
+	{
+		Boot();
+		LoadAR(MenuLoadType.Hamsters, false);
+		var hint = (RectTransform)Find("ScanHint").transform;
+		var selector = Object.FindObjectOfType<HamsterSelector>();
+		for (int i = 0; i < 2; i++)
+		{
+			Engine.Run(3.1f);
+			Assert.Equal(Vector2.zero, hint.anchoredPosition);
+			selector.HideUI();
+			Engine.Run(1.1f);
+			selector.ShowUI(false);
+		}
+	}
+
+	[Fact]
 	public void FrontCameraGesturesDragPinchYawAndTwistTheHamster()
 	{
 		Boot();
@@ -452,11 +468,16 @@ public class ARTests : EngineTest
 		GameObject floor = Host.Make("Floor");
 		floor.AddComponent<BoxCollider>().size = new Vector3(20, 0.1f, 20);
 		floor.SetActive(true);
+		GameObject hamsterCam = Host.Make("HamsterCam");
+		hamsterCam.AddComponent<Camera>();
+		hamsterCam.transform.position = new Vector3(3, 1, 6);
+		hamsterCam.transform.LookAt(Vector3.zero);
+		hamsterCam.SetActive(true);
 
 		GameObject hamster = MakeHamster("Hamster");
 		hamster.AddComponent<NavMeshAgent>().stoppingDistance = 0.1f;
 		Transform shadow = Host.Make("Shadow", hamster.transform).transform;
-		Set(hamster.AddComponent<HamsterARWalker>(), "hideObject", shadow);
+		Set(hamster.AddComponent<HamsterARWalker>(), "hideObject", shadow, "raycastMask", (LayerMask)1);
 		Transform neck = Host.Make("Neck", hamster.transform).transform;
 		neck.localPosition = new Vector3(0, 0.5f, 0.2f);
 		var eyes = new[] { -0.1f, 0.1f }.Select(x =>
@@ -486,6 +507,8 @@ public class ARTests : EngineTest
 		Engine.Run(1f);
 		Assert.True(animator.GetBool("StopTalking"));
 
+		// The head camera goes away: the head and eyes turn to the main camera.
+		hamsterCam.SetActive(false);
 		Quaternion eyeRest = eyes[0].rotation, neckRest = neck.rotation;
 		Func<Transform, Vector3, float> offLook = (t, offset) =>
 			Quaternion.Angle(Quaternion.LookRotation(cam.transform.position - t.position, hamster.transform.up) * Quaternion.Euler(offset), t.rotation);
