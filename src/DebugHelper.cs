@@ -131,9 +131,9 @@ public static partial class DebugHelper
         InitIdentityTime();
 
         DrawSphere(position, Quaternion.identity, size / 5f, color, selection);
-        // GetTime is in milliseconds, so multiplying by 90 turns the bar 90 degrees every
-        // millisecond; the selection is passed only to the sphere.
-        DrawCube(position + new Vector3(0f, size * 0.75f, 0f), Quaternion.Euler(0f, (float)GetTime() * 90, 0f), new Vector3(size / 4f, size, size / 4f), color);
+        // GetTime is in milliseconds, so dividing by 1000 turns the bar 90 degrees a second; the
+        // selection is passed only to the sphere.
+        DrawCube(position + new Vector3(0f, size * 0.75f, 0f), Quaternion.Euler(0f, (float)(GetTime() / 1000) * 90, 0f), new Vector3(size / 4f, size, size / 4f), color);
     }
 
     static public void DrawArrow(Vector3 from, Vector3 to, float thickness, Color color, GameObject selection = null)

@@ -50,6 +50,15 @@ public class ParentConstraint : MonoBehaviour
     private void OnDisable()
     {
         isInitialized = false;
+
+        // Enabling hooks them again through Initialize.
+        if (dispatchers != null)
+        {
+            foreach (var dispatcher in dispatchers)
+            {
+                dispatcher.PreRender -= OnPreRenderDispatched;
+            }
+        }
     }
 
     private void Initialize()
@@ -63,7 +72,7 @@ public class ParentConstraint : MonoBehaviour
         // World-space offset, so the position follows parent movement but does not swing around
         // when the parent turns.
         relativeIdentityPos = myTransform.position - parent.position;
-        relativeIdentityRot = myTransform.rotation * Quaternion.Inverse(parent.rotation);
+        relativeIdentityRot = Quaternion.Inverse(parent.rotation) * myTransform.rotation;
 
         isInitialized = true;
 

@@ -85,9 +85,11 @@ public class TALROVANCamRig : MonoBehaviour {
 	
 	void Awake()
 	{
-		// Only the Android flag is read here, so SmallDeviceCompensation_IOS has no effect in this
-		// class.
+#if UNITY_IOS
+		useSmallDeviceComp = SmallDeviceCompensation_IOS;
+#else
 		useSmallDeviceComp = SmallDeviceCompensation_Android;
+#endif
 
 		Initialze();
 	}
@@ -115,6 +117,7 @@ public class TALROVANCamRig : MonoBehaviour {
 			else
 				currentMotionProvider = new GyroscopeMotionProvider();
 			SetCameraActive(true, true, false);
+			useLocalRotation = false;
 			
 			if(crosshair != null)
 				crosshair.gameObject.SetActive(true);
@@ -129,8 +132,6 @@ public class TALROVANCamRig : MonoBehaviour {
 		case CameraMode.Cam360:
 			currentMotionProvider = new TouchDragMotionProvider();
 			SetCameraActive(false, false, true);
-			// useLocalRotation is never reset to false, so after one switch to 360 the VR mode
-			// also drives localRotation.
 			useLocalRotation = true;
 			if(crosshair != null)
 				crosshair.gameObject.SetActive(false);
@@ -288,8 +289,8 @@ public class TALROVANCamRig : MonoBehaviour {
 			float fsYMax = rightEyeScreenRect.yMax * Screen.height;
 
 			// Pixel rect covering both eye viewports from the left eye's minimum corner to the
-			// right eye's maximum corner.
-			smallDeviceRTCompRect = new Rect(fsX, fsY, fsXMax - fsX, fsYMax - fsY);
+			// right eye's maximum corner, its y measured from the top as the blit draws it.
+			smallDeviceRTCompRect = new Rect(fsX, Screen.height - fsYMax, fsXMax - fsX, fsYMax - fsY);
 			
 			smallDeviceRT = new RenderTexture(Mathf.CeilToInt(smallDeviceRTCompRect.width), Mathf.CeilToInt(smallDeviceRTCompRect.height), 16, RenderTextureFormat.Default); 
 			smallDeviceRT.filterMode = FilterMode.Trilinear;
@@ -395,7 +396,8 @@ public class TALROVANCamRig : MonoBehaviour {
 		if(useSmallDeviceComp && smallDeviceRT != null)
 		{
 			GL.PushMatrix();
-			// Top-left pixel origin, matching the rect built from the eye viewports.
+			// Top-left pixel origin, in which Graphics.DrawTexture draws the texture upright and the
+			// rect is built.
 			GL.LoadPixelMatrix(0, Screen.width, Screen.height, 0);
 			Graphics.DrawTexture(smallDeviceRTCompRect, smallDeviceRT, smallDeviceBlitMaterial);
 			GL.PopMatrix();
@@ -408,7 +410,7 @@ public class TALROVANCamRig : MonoBehaviour {
 		UpdateCameraSettings(rightEyeCam, fieldOfViewVR);
 		UpdateCameraSettings(centerEyeCam, fieldOfView360);
 		
-		if(camMode == CameraMode.Cam360)
+		if(camMode == CameraMode.Cam360 && centerEyeCam != null)
 		{
 			centerEyeCam.clearFlags = clearFlags;
 		}
@@ -448,7 +450,10 @@ public class TALROVANCamRig : MonoBehaviour {
 	private void UpdateCameraSettings(Camera cam, float fov)
 	{
 		// Applied every frame so inspector changes take effect at runtime; a missing eye camera
-		// throws here.
+		// is skipped.
+		if(cam == null)
+			return;
+		
 		cam.clearFlags = clearFlags;
 		cam.backgroundColor = backgroundColor;
 		cam.cullingMask = (int)cullingMask;

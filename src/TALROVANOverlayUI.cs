@@ -102,6 +102,11 @@ public class TALROVANOverlayUI : MonoBehaviour {
 		{
 			Destroy(lineTexture);
 		}
+		
+		if(camrig != null && camrig.GetFinalRenderEventDispatcher() != null)
+		{
+			camrig.GetFinalRenderEventDispatcher().LatePostRender -= DrawOverlay;
+		}
 	}
 	
 	void DrawOverlay(TALROVANCamRig.EyeType eye, Transform anchor)

@@ -58,6 +58,8 @@ public class TouchDragMotionProvider : IMotionProvider {
         } else if (CheckTapHold()) {
             Vector2 currentMouse = GetMousePosition();
             Vector2 movement = mouseCurrentPos - currentMouse;
+            // A still frame is no drag step, so a release after it starts no spin.
+            camCurrentRot = Vector2.zero;
             if (movement != Vector2.zero)
             {
                 // Movement is previous minus current position, so vertical drag becomes pitch (x)
@@ -135,7 +137,7 @@ public class TouchDragMotionProvider : IMotionProvider {
         if (UseMouseInput()) {
             return Input.GetMouseButtonUp(0);
         } else {
-            if (mobileTapState == TouchState.hold && Input.touchCount == 0) {
+            if ((mobileTapState == TouchState.hold || mobileTapState == TouchState.down) && Input.touchCount == 0) {
                 mobileTapState = TouchState.up;
                 
                 return true;

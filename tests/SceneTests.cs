@@ -138,6 +138,28 @@ public class SceneTests : EngineTest, IDisposable
 		Assert.Equal(0f, pivot.localEulerAngles.z, 2);
 	}
 
+	[Fact]
+	public void TouchReleasedAfterHoldingStillOrAQuickTapTurnsNoFurther()
+	{
+		TALROVANCamRig rig = Rig();
+		rig.SetCameraMode(CameraMode.Cam360);
+		Transform pivot = Pivot(rig);
+		Touch(500, 500);
+		Touch(510, 500);
+		Touch(510, 500);
+		Engine.SetTouches();
+		Engine.Run(1f);
+		Assert.Equal(3f, pivot.localEulerAngles.y, 2);
+
+		// A tap lifted in the next frame, then a touch elsewhere held still.
+		Touch(900, 500);
+		Engine.SetTouches();
+		Engine.Frame();
+		Touch(100, 500);
+		Touch(100, 500);
+		Assert.Equal(3f, pivot.localEulerAngles.y, 2);
+	}
+
 	[Theory]
 	[InlineData(true)]
 	[InlineData(false)]
@@ -155,6 +177,25 @@ public class SceneTests : EngineTest, IDisposable
 		AssertNear(cardboard ? Vector3.right : Vector3.forward, Pivot(rig).forward);
 		Assert.Equal(!cardboard, Input.gyro.enabled);
 		Assert.Equal(cardboard ? 2 : 0, Cardboard.SDK.RecenterCount);
+	}
+
+	[Fact]
+	public void VRHeadFollowsTheCardboardHeadAfterA360TurnAndWithoutACenterEye()
+	{
+		var head = Active("Head").AddComponent<CardboardHead>();
+		TALROVANCamRig rig = Rig(r => r.transform.rotation = Quaternion.Euler(0, 90, 0));
+		rig.SetCameraMode(CameraMode.Cam360);
+		Engine.Frame();
+		rig.SetCameraMode(CameraMode.CamVR);
+		head.transform.rotation = Quaternion.Euler(10, 0, 0);
+		Engine.Frame();
+		Assert.True(Quaternion.Euler(10, 0, 0) == Pivot(rig).rotation);
+
+		// The rig's summary allows any eye child to be missing.
+		rig = Rig(r => r.transform.Find("HeadPivot/EyeOffsetZ/CenterEye").parent = null);
+		head.transform.rotation = Quaternion.Euler(10, 0, 0);
+		Engine.Frame();
+		Assert.True(Quaternion.Euler(10, 0, 0) == Pivot(rig).rotation);
 	}
 
 	[Fact]
@@ -493,6 +534,26 @@ public class SceneTests : EngineTest, IDisposable
 		Engine.ReleaseMouse(0);
 		values.gameObject.SendMessage("OnGUI");
 		Engine.Frame();
+	}
+
+	[Fact]
+	public void ParentConstraintKeepsTheChildsOwnTurnAndLetsGoWhenDisabled()
+	{
+		Transform parent = Active("Parent").transform;
+		parent.rotation = Quaternion.Euler(0, 90, 0);
+		Active("Eye").AddComponent<Camera>().gameObject.AddComponent<TALROVANRenderEventDispatcher>();
+		GameObject child = Host.Make("Child");
+		child.transform.rotation = Quaternion.Euler(30, 0, 0);
+		var constraint = Add<ParentConstraint>(child, "HookTALROVANRenderDispatchers", true, "parent", parent);
+		child.SetActive(true);
+		Engine.Frame();
+		Assert.True(Quaternion.Euler(30, 0, 0) == child.transform.rotation);
+
+		constraint.enabled = false;
+		Engine.Frame();
+		parent.position = Vector3.one;
+		Engine.Frame();
+		AssertNear(Vector3.zero, child.transform.position);
 	}
 
 	// ---- Collision forwarding
