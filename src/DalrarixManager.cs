@@ -104,6 +104,7 @@ public class DalrarixManager : MonoBehaviour, ITransitionEventListener
     private bool isVideoReady;
     private float waitingForVideo;
     private bool waitedTooLong;
+    private Tweener textFadeOut, textFadeOut2;
 
     // Use this for initialization
     private void Start() {
@@ -278,11 +279,13 @@ public class DalrarixManager : MonoBehaviour, ITransitionEventListener
         myText.color = new Color(1, 1, 1, 0);
 
         // Fades in over 5 s. The fade-out starts at 8 s and ends at 15 s, so the two never
-        // overlap. After that the text object is hidden.
+        // overlap. After that the text object is hidden. A caption placed sooner stops the last
+        // one's fade-out first, so that does not fade or hide the new text.
+        if (textFadeOut != null) { textFadeOut.Kill(); textFadeOut2.Kill(); }
         DOTween.To(() => myText.color, x => myText.color = x, new Color(1, 1, 1, 1), 5)
             .SetDelay(0.1f);
 
-        DOTween.To(() => myText.color, x => myText.color = x, new Color(1, 1, 1, 0), 7)
+        textFadeOut = DOTween.To(() => myText.color, x => myText.color = x, new Color(1, 1, 1, 0), 7)
             .SetDelay(8f);
 
 
@@ -291,7 +294,7 @@ public class DalrarixManager : MonoBehaviour, ITransitionEventListener
         DOTween.To(() => myText2.color, y => myText2.color = y, new Color(1, 1, 1, 1), 5)
             .SetDelay(0.1f);
 
-        DOTween.To(() => myText2.color, y => myText2.color = y, new Color(1, 1, 1, 0), 7)
+        textFadeOut2 = DOTween.To(() => myText2.color, y => myText2.color = y, new Color(1, 1, 1, 0), 7)
             .SetDelay(8).OnComplete(() => WorldText.SetActive(false));
 
 
@@ -333,6 +336,7 @@ public class DalrarixManager : MonoBehaviour, ITransitionEventListener
     /// so Update still ends the cycle at endtime and shows the captions.
     /// </summary>
     private IEnumerator StartPlaying () {
+        waitingForVideo = 0f;
         while (!isVideoReady && !isInterupted && !waitedTooLong) {
             waitingForVideo += Time.deltaTime;
             if (waitingForVideo > maxWaitTime) {

@@ -74,10 +74,10 @@ public class GazeListener : MonoBehaviour
 
     public void TakeFocus()
     {
-        // With GazeAndHold, a TakeFocus while the timer drains after firing is ignored, so the
-        // drain is not stopped. Held focus then refills and fires again: with MaxFocusTime 1 the
-        // first fire comes at 1 s, then every 1.5 s.
-        if (GazeAndHold && decrementFocusTimer)
+        // With GazeAndHold, a TakeFocus while still focused and the timer drains after firing is
+        // ignored, so the drain is not stopped. Held focus then refills and fires again: with
+        // MaxFocusTime 1 the first fire comes at 1 s, then every 1.5 s.
+        if (GazeAndHold && decrementFocusTimer && IsFocusing)
             return;
 
         // TakeFocusSignal fires only on the transition into focus, not on every call.

@@ -255,10 +255,10 @@ public class SceneTests : EngineTest, IDisposable
 		return presenter;
 	}
 
-	/// <summary>A presenter in the T-Rex safari scene, the viewer at the origin turned by viewerYaw.</summary>
-	static DalrarixManager PresenterInSafari(float dinoDistance, float viewerYaw = 0)
+	/// <summary>A presenter in the dino's safari scene (T-Rex unless named), the viewer at the origin turned by viewerYaw.</summary>
+	static DalrarixManager PresenterInSafari(float dinoDistance, float viewerYaw = 0, string dino = "TRex")
 	{
-		Engine.SetScenes(Resources.Load<Dino>("Dinos/TRex").EnviromentScene);
+		Engine.SetScenes(Resources.Load<Dino>("Dinos/" + dino).EnviromentScene);
 		Host.MakePrefabs();
 		SceneManager.LoadScene(0);
 		Engine.Frame();
@@ -345,6 +345,33 @@ public class SceneTests : EngineTest, IDisposable
 		Assert.Equal(loaded, player.m_strFileName);
 		Assert.Equal(MediaPlayerCtrl.MEDIAPLAYER_STATE.NOT_READY, player.GetCurrentState());
 		Assert.Null(Caption("Titel"));
+	}
+
+	[Fact]
+	public void PresenterPlaysEachClipWhenEveryLoadTakesSomeFrames()
+	{
+		MediaPlayerCtrl.LoadFrames = 45;
+		Renderer screen = Player(PresenterInSafari(30)).GetComponent<Renderer>();
+		Engine.Frame();
+		for (int clip = 0; clip < 3; clip++)
+		{
+			Assert.True(Engine.RunUntil(() => screen.enabled, 60 * 8), "clip " + clip);
+			Assert.True(Engine.RunUntil(() => !screen.enabled, 60 * 15));
+		}
+	}
+
+	[Fact]
+	public void PresenterKeepsTheSecondCaptionUpThoughItFollowsTheFirstWithin15Seconds()
+	{
+		PresenterInSafari(30, 0, "Brontosaurus");
+		Dino dino = Resources.Load<Dino>("Dinos/Brontosaurus");
+		Assert.True(Engine.RunUntil(() => Caption("Titel") != null));
+		float first = Time.time;
+		Assert.True(Engine.RunUntil(() => Caption("Titel") == dino.Name, 60 * 15));
+		Assert.InRange(Time.time - first, 13f, 15f);
+		Engine.Run(6f);
+		Assert.Equal(dino.Name, Caption("Titel"));
+		Assert.Equal(1f, GameObject.Find("Titel").GetComponent<TextMesh>().color.a, 2);
 	}
 
 	// ---- Scene visuals

@@ -414,4 +414,23 @@ public class VRMenuTests : EngineTest
 		Engine.Run(0.3f);
 		Assert.Equal(2, count);
 	}
+
+	[Fact]
+	public void GazeAndHoldListenerGazedAgainWhileItsTimerDrainsRefillsAndFires()
+	{
+		GazeListener target = Target("Target", new Vector3(0, 0, 10));
+		Engine.SetField(target, "GazeAndHold", true);
+		int count = 0;
+		target.GazeInSignal.AddListener(() => count++);
+		target.gameObject.SetActive(true);
+		MakeEye();
+
+		Engine.Run(0.6f);
+		Look(Vector3.up);
+		Engine.Run(0.1f);
+		Look(target.transform.position);
+		Engine.Run(1f);
+		Assert.True(target.IsFocusing);
+		Assert.Equal(1, count);
+	}
 }

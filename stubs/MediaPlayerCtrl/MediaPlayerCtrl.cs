@@ -30,6 +30,8 @@ public class MediaPlayerCtrl : MonoBehaviour
 
     // Host side: clip lengths in milliseconds by file name; a file not listed has an unknown length (0).
     public static Dictionary<string, int> DurationsMs = new Dictionary<string, int>();
+    // Host side: how many frames a loaded file takes to become ready (a real decoder takes some).
+    public static int LoadFrames = 1;
 
     public string m_strFileName;
     public bool m_bAutoPlay = true;
@@ -125,8 +127,8 @@ public class MediaPlayerCtrl : MonoBehaviour
     {
         if (loading)
         {
-            // The file becomes ready the frame after Load.
-            if (Time.frameCount == loadFrame)
+            // The file becomes ready LoadFrames frames after Load.
+            if (Time.frameCount < loadFrame + LoadFrames)
             {
                 return;
             }
@@ -168,5 +170,6 @@ public class MediaPlayerCtrl : MonoBehaviour
     public static void ResetState()
     {
         DurationsMs.Clear();
+        LoadFrames = 1;
     }
 }
