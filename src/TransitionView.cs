@@ -108,7 +108,7 @@ public class TransitionView : View
     {
         float time = 0;
         // Sources are read again after the load, so these are the new scene's sources; every one
-        // ends at volume 1 whatever its volume was before.
+        // still there ends at volume 1 whatever its volume was before.
         var sources = FindObjectsOfType<AudioSource>();
 
         while (time < audioFadeInOutTime)
@@ -117,7 +117,8 @@ public class TransitionView : View
             
             foreach(var source in sources)
             {
-                source.volume = volume;
+                if(source != null)
+                    source.volume = volume;
             }
 
             time += Time.deltaTime;
@@ -126,7 +127,8 @@ public class TransitionView : View
 
         foreach(var source in sources)
         {
-            source.volume = 1;
+            if(source != null)
+                source.volume = 1;
         } 
     }
 }

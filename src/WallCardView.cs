@@ -279,7 +279,7 @@ public class WallCardView : View
 
         if (audioListener != null)
         {
-            audioListener.Enabled = false;
+            audioListener.Enabled = MyEraIndex == FocusEraIndex;
         }
 
         isFocused = false; // Set focus state to false
