@@ -21,8 +21,8 @@ public class AppFlowTests : EngineTest
 		Assert.Equal(40, Application.targetFrameRate);
 		Assert.IsType<ApplicationContext>(Context.firstContext);
 		// The menu context of the start scene sees the application's signals as the same instances.
-		var menuView = Object.FindObjectOfType<TransitionMediator>();
-		Assert.Same(Context.firstContext.injectionBinder.GetInstance<LoadSceneSignal>(), menuView.LoadSceneSignal);
+		var transitionMediator = Object.FindObjectOfType<TransitionMediator>();
+		Assert.Same(Context.firstContext.injectionBinder.GetInstance<LoadSceneSignal>(), transitionMediator.LoadSceneSignal);
 
 		Host.Make("SecondRoot").AddComponent<ApplicationRoot>().gameObject.SetActive(true);
 		Engine.Frame();
