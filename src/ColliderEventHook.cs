@@ -27,62 +27,62 @@ public class ColliderEventHook : MonoBehaviour
     /// </summary>
     public static ColliderEventHook AttachCollisionEnterListener(GameObject go, CollisionCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.CollisionEnter = callback;
+            hook.CollisionEnter = callback;
         }
-        return cb;
+        return hook;
     }
 
     public static ColliderEventHook AttachCollisionStayListener(GameObject go, CollisionCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.CollisionStay = callback;
+            hook.CollisionStay = callback;
         }
-        return cb;
+        return hook;
     }
 
     public static ColliderEventHook AttachCollisionExitListener(GameObject go, CollisionCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.CollisionExit = callback;
+            hook.CollisionExit = callback;
         }
-        return cb;
+        return hook;
     }
 
     public static ColliderEventHook AttachTriggerEnterListener(GameObject go, TriggerCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.TriggerEnter = callback;
+            hook.TriggerEnter = callback;
         }
-        return cb;
+        return hook;
     }
 
     public static ColliderEventHook AttachTriggerStayListener(GameObject go, TriggerCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.TriggerStay = callback;
+            hook.TriggerStay = callback;
         }
-        return cb;
+        return hook;
     }
 
     public static ColliderEventHook AttachTriggerExitListener(GameObject go, TriggerCallback callback)
     {
-        ColliderEventHook cb = GetOrCreateBubbleComp(go);
-        if (cb != null)
+        ColliderEventHook hook = GetOrCreateBubbleComp(go);
+        if (hook != null)
         {
-            cb.TriggerExit = callback;
+            hook.TriggerExit = callback;
         }
-        return cb;
+        return hook;
     }
 
     /// <summary>
