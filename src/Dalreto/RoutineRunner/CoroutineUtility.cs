@@ -14,9 +14,9 @@ namespace Dalreto.RoutineRunner
 		{
 			if (host == null)
 			{
-				GameObject obj = new GameObject("CoroutineUtility");
-				Object.DontDestroyOnLoad(obj);
-				host = obj.AddComponent<RoutineHost>();
+				GameObject hostObject = new GameObject("CoroutineUtility");
+				Object.DontDestroyOnLoad(hostObject);
+				host = hostObject.AddComponent<RoutineHost>();
 			}
 			return host.StartCoroutine(routine);
 		}
