@@ -44,17 +44,17 @@ public class BubbleCollisionEvents : MonoBehaviour
 			// if levels
 			else
 			{
-				Transform tmp = transform.parent;
-				int tmp_levels = levels;
+				Transform ancestor = transform.parent;
+				int levelsLeft = levels;
 				
 				// With the pre-decrement, levels = 2 reaches the parent and the grandparent. The
 				// loop stops early at the root.
-				while (--tmp_levels > -1 && tmp != null)
+				while (--levelsLeft > -1 && ancestor != null)
 				{
 					// Every component on that object with the method receives it. A missing
 					// receiver raises no error.
-					tmp.SendMessage(methodName, collision, SendMessageOptions.DontRequireReceiver);
-					tmp = tmp.parent;
+					ancestor.SendMessage(methodName, collision, SendMessageOptions.DontRequireReceiver);
+					ancestor = ancestor.parent;
 				}
 			}
 		}		
