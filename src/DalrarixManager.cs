@@ -424,34 +424,34 @@ public class DalrarixManager : MonoBehaviour, ITransitionEventListener
             {
                 this.ScreenRenderer.enabled = false;
                 mat.SetFloat("_Cut", 0.0f);
-                int count = this.videolist.Count();
-                // The upper bound is exclusive, so picks run from 1 to count-1 and count must be
-                // at least 2. Up to five redraws avoid repeating the last clip.
-                int randomNumber = UnityEngine.Random.Range (1, count);
-                if (count > 1) {
+                int videoCount = this.videolist.Count();
+                // The upper bound is exclusive, so picks run from 1 to videoCount-1 and videoCount must
+                // be at least 2. Up to five redraws avoid repeating the last clip.
+                int videoIndex = UnityEngine.Random.Range (1, videoCount);
+                if (videoCount > 1) {
                     int limit = 0;
-                    while (randomNumber == previousVideo && limit < 5) {
+                    while (videoIndex == previousVideo && limit < 5) {
                         limit++;
-                        randomNumber = UnityEngine.Random.Range(1, count);
+                        videoIndex = UnityEngine.Random.Range(1, videoCount);
                     }
                 }
-                previousVideo = randomNumber;
-                CurrentVideo = this.videolist[randomNumber];
+                previousVideo = videoIndex;
+                CurrentVideo = this.videolist[videoIndex];
 
 
-                var count2 = this.Audiolist.Count();
-                // Voice picks run from 2 to count2-1. Index 1 is kept for the first interruption
-                // below.
-                int randomNumber2 = UnityEngine.Random.Range(2, count2);
-                if (count2 > 1) {
+                var audioCount = this.Audiolist.Count();
+                // Voice picks run from 2 to audioCount-1. Index 1 is kept for the first
+                // interruption below.
+                int audioIndex = UnityEngine.Random.Range(2, audioCount);
+                if (audioCount > 1) {
                     int limit = 0;
-                    while (randomNumber2 == previousAudio && limit < 5) {
+                    while (audioIndex == previousAudio && limit < 5) {
                         limit++;
-                        randomNumber2 = UnityEngine.Random.Range(2, count2);
+                        audioIndex = UnityEngine.Random.Range(2, audioCount);
                     }
                 }
-                previousAudio = randomNumber2;
-                AudioClip selectedAudio = Audiolist[randomNumber2];
+                previousAudio = audioIndex;
+                AudioClip selectedAudio = Audiolist[audioIndex];
                 if (InterruptionCount == 1) {
                     selectedAudio = Audiolist[1];
                 }
