@@ -2,7 +2,7 @@ using strange.extensions.command.impl;
 using strange.extensions.command.api;
 
 /// <summary>
-/// Bound command with no effect when run.
+/// Command with no effect when run; no context binds it.
 /// </summary>
 public class CloseSidebarCommand : Command
 {
