@@ -65,10 +65,7 @@ public class GazeAudioListener : MonoBehaviour
     }
 
 
-    /// <summary>
-    /// The parameter shadows the field of the same name; the clip passed in is the one that plays.
-    /// </summary>
-    private IEnumerator PlayAudioClip(AudioClip onTakeFocusClip)
+    private IEnumerator PlayAudioClip(AudioClip clip)
     {
         // A previous fade is killed so it cannot keep lowering the volume of the new clip.
         if (audioTween != null)
@@ -92,7 +89,7 @@ public class GazeAudioListener : MonoBehaviour
         // When disabled, the current sound is still faded and stopped, but nothing new plays.
         if (Enabled)
         {
-            audioSource.clip = onTakeFocusClip;
+            audioSource.clip = clip;
             audioSource.volume = audioIdentityVolume;
             audioSource.Play();
         }
