@@ -27,8 +27,8 @@ public class WorldFade : MonoBehaviour
 	
 	public AnimationCurve TransitionCurve = new AnimationCurve(new Keyframe(0f, 0f), new Keyframe(1f, 1f));
 	
-	private Color c01, c02, c03, c04, c05;
-	private float f01,f02,f03,f04,f05,f06,f07;
+	private Color currentAtmosphere, currentLightSky, currentDarkSky, currentHorizon, currentGroundFog;
+	private float currentFogStart,currentFogEnd,currentStarscape,currentWind,currentCloudCover,currentSunOrbit,currentHorizonHeight;
 	
 	private Material mat;
 	private Renderer rend;
@@ -49,8 +49,8 @@ public class WorldFade : MonoBehaviour
 		mat.SetColor("_DarkSkyColor"		, Color.black);
 		mat.SetColor("_HorizonColor"		, Color.black);
 		mat.SetColor("_GroundFogColor"		, Color.black);
-		// c05 is still unset before the first Update, so fog starts as transparent black.
-		RenderSettings.fogColor = c05;
+		// currentGroundFog is still unset before the first Update, so fog starts as transparent black.
+		RenderSettings.fogColor = currentGroundFog;
 		// These match the -50/-49 that Update lerps the fog distances from.
 		RenderSettings.fogEndDistance		= -50f;
 		RenderSettings.fogStartDistance 	= -49f;
@@ -141,42 +141,42 @@ public class WorldFade : MonoBehaviour
 			if (currenttime < 9)
 			{
 				currenttime += Time.deltaTime;
-		c01 = Color.Lerp(Color.black,atmosphereColor, 	TransitionCurve.Evaluate(currenttime/Duration));
-		mat.SetColor("_atmosphere", 						c01);
+		currentAtmosphere = Color.Lerp(Color.black,atmosphereColor, 	TransitionCurve.Evaluate(currenttime/Duration));
+		mat.SetColor("_atmosphere", 						currentAtmosphere);
 
-		c02 = Color.Lerp(Color.black,lightskyColor, 	TransitionCurve.Evaluate(currenttime/Duration));
-		mat.SetColor("_LightSkyColor", 					c02);
+		currentLightSky = Color.Lerp(Color.black,lightskyColor, 	TransitionCurve.Evaluate(currenttime/Duration));
+		mat.SetColor("_LightSkyColor", 					currentLightSky);
 
-		c03 = Color.Lerp(Color.black,darkSkyColor,  	TransitionCurve.Evaluate(currenttime/Duration));
-		mat.SetColor("_DarkSkyColor", 						c03);
+		currentDarkSky = Color.Lerp(Color.black,darkSkyColor,  	TransitionCurve.Evaluate(currenttime/Duration));
+		mat.SetColor("_DarkSkyColor", 						currentDarkSky);
 
-		c04 = Color.Lerp(Color.black,HorizonColor,  	TransitionCurve.Evaluate(currenttime/Duration));
-		mat.SetColor("_HorizonColor", 					c04);
+		currentHorizon = Color.Lerp(Color.black,HorizonColor,  	TransitionCurve.Evaluate(currenttime/Duration));
+		mat.SetColor("_HorizonColor", 					currentHorizon);
 
 		// Unclamped, so curve overshoot above 1 carries into the fog colour.
-		c05 = Color.LerpUnclamped(Color.black,GroundFogColor, TransitionCurve.Evaluate(currenttime/Duration * 1));
-		mat.SetColor("_GroundFogColor", 					c05);	
-		RenderSettings.fogColor = 	c05;
+		currentGroundFog = Color.LerpUnclamped(Color.black,GroundFogColor, TransitionCurve.Evaluate(currenttime/Duration * 1));
+		mat.SetColor("_GroundFogColor", 					currentGroundFog);	
+		RenderSettings.fogColor = 	currentGroundFog;
 
 		// Fog runs four times faster. With Duration 4 it reaches fogStart/fogEnd after 1 second,
 		// while the colours take 4.
-		f01 =  Mathf.LerpUnclamped(-50,fogStart, 	 		TransitionCurve.Evaluate(currenttime/Duration * 4));
-		f02  = Mathf.LerpUnclamped(-49,fogEnd,   		 	TransitionCurve.Evaluate(currenttime/Duration * 4));
-		RenderSettings.fogEndDistance			= f02;		
-		RenderSettings.fogStartDistance 		= f01;	
+		currentFogStart =  Mathf.LerpUnclamped(-50,fogStart, 	 		TransitionCurve.Evaluate(currenttime/Duration * 4));
+		currentFogEnd  = Mathf.LerpUnclamped(-49,fogEnd,   		 	TransitionCurve.Evaluate(currenttime/Duration * 4));
+		RenderSettings.fogEndDistance			= currentFogEnd;		
+		RenderSettings.fogStartDistance 		= currentFogStart;	
 
-		f03	= Mathf.Lerp(1,Starscape, 						TransitionCurve.Evaluate(currenttime/Duration));
+		currentStarscape	= Mathf.Lerp(1,Starscape, 						TransitionCurve.Evaluate(currenttime/Duration));
 		// Wind isn't faded and takes its target at once.
-		f04	= WindPower;
-		f05	= Mathf.Lerp(0,CloudCover,						TransitionCurve.Evaluate(currenttime/Duration));
-		f06	= Mathf.Lerp(0.8f,SunOrbit,						TransitionCurve.Evaluate(currenttime/Duration));
-		f07	= Mathf.Lerp(0,HorizonHeight, 					TransitionCurve.Evaluate(currenttime/Duration));
+		currentWind	= WindPower;
+		currentCloudCover	= Mathf.Lerp(0,CloudCover,						TransitionCurve.Evaluate(currenttime/Duration));
+		currentSunOrbit	= Mathf.Lerp(0.8f,SunOrbit,						TransitionCurve.Evaluate(currenttime/Duration));
+		currentHorizonHeight	= Mathf.Lerp(0,HorizonHeight, 					TransitionCurve.Evaluate(currenttime/Duration));
 
-		mat.SetFloat("_Starscape"			, f03		);
-		mat.SetFloat("_Wind"			, f04		);
-		mat.SetFloat("_CloudCover"			, f05		);
-		mat.SetFloat("_SunOrbit"			, f06		);
-		mat.SetFloat("_HorizonHeight"			, f07		);	
+		mat.SetFloat("_Starscape"			, currentStarscape		);
+		mat.SetFloat("_Wind"			, currentWind		);
+		mat.SetFloat("_CloudCover"			, currentCloudCover		);
+		mat.SetFloat("_SunOrbit"			, currentSunOrbit		);
+		mat.SetFloat("_HorizonHeight"			, currentHorizonHeight		);	
 			}
 		}
 	}
