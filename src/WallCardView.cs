@@ -315,7 +315,7 @@ public class WallCardView : View
 
     private void SetCardsColor(Color color, float safariFill)
     {
-        float num = this.Dino.IsUnlocked ? 0f : 1f;
+        float lockedValue = this.Dino.IsUnlocked ? 0f : 1f;
         if (this.cardMaterial == null)
         {
             return;
@@ -324,9 +324,9 @@ public class WallCardView : View
         // called each frame.
         this.isFocusedLerp = (this.isFocused ? Mathf.Min(1f, this.isFocusedLerp + Time.deltaTime / this.safariButtonVisDuration) : Mathf.Max(0f, this.isFocusedLerp - Time.deltaTime / this.safariButtonVisDuration));
         this.cardMaterial.SetFloat("_Locked", 0f);
-        this.cardMaterial.SetFloat("_Scannable", num);
-        this.cardMaterial.SetFloat("_UnlockedLerp", num * 0.75f);
-        this.cardMaterial.SetFloat("_Safari", 1f - num);
+        this.cardMaterial.SetFloat("_Scannable", lockedValue);
+        this.cardMaterial.SetFloat("_UnlockedLerp", lockedValue * 0.75f);
+        this.cardMaterial.SetFloat("_Safari", 1f - lockedValue);
         this.cardMaterial.SetColor("_Color", color);
         if (this.dino.IsUnlocked)
         {
@@ -343,10 +343,10 @@ public class WallCardView : View
     /// </summary>
     private void UpdateColliders(bool state)
     {
-        Collider[] array = base.GetComponentsInChildren<Collider>();
-        for (int i = 0; i < array.Length; i++)
+        Collider[] colliders = base.GetComponentsInChildren<Collider>();
+        for (int i = 0; i < colliders.Length; i++)
         {
-            array[i].enabled = state;
+            colliders[i].enabled = state;
         }
     }
 }
