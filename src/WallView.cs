@@ -211,14 +211,14 @@ public class WallView : View
         var cardsRot = new Quaternion[eraCardsLength][];
         for (int i = 0; i < eraCardsLength; i++)
         {
-            Transform eraTemplates = eraContainerTemplate.GetChild(i);
-            int card_Length = eraTemplates.childCount;
+            Transform layout = eraContainerTemplate.GetChild(i);
+            int card_Length = layout.childCount;
             cardsPos[i] = new Vector3[card_Length];
             cardsScale[i] = new float[card_Length];
             cardsRot[i] = new Quaternion[card_Length];
             for (int j = 0; j < card_Length; j++)
             {
-                Transform card = eraTemplates.GetChild(j);
+                Transform card = layout.GetChild(j);
                 // The first card of the first layout sets the zoomed size that every card scales
                 // to.
                 if (i == 0 && j == 0)
@@ -241,39 +241,39 @@ public class WallView : View
         for (int era_Index = 0; era_Index < maxEraCount; era_Index++)
         {
             Era era = eras[era_Index];
-            int jMax = era.dinos.Count;
+            int dinoCount = era.dinos.Count;
             // The first layout with exactly as many slots as the era has dinos is used. An era
             // with no matching layout gets no cards.
-            int jMax_Index = Array.FindIndex(cardsPos, (Vector3[] item) => item.Length == jMax);
+            int layoutIndex = Array.FindIndex(cardsPos, (Vector3[] item) => item.Length == dinoCount);
 
-            if (jMax_Index == -1)
+            if (layoutIndex == -1)
             {
-                Debug.LogError("Template not found for: " + jMax + " units");
+                Debug.LogError("Template not found for: " + dinoCount + " units");
                 continue;
             }
 
-            var cardsPos2 = cardsPos[jMax_Index];
-            var cardsScale2 = cardsScale[jMax_Index];
-            var cardsRot2 = cardsRot[jMax_Index];
+            var layoutPositions = cardsPos[layoutIndex];
+            var layoutScales = cardsScale[layoutIndex];
+            var layoutRotations = cardsRot[layoutIndex];
 
-            for (int dino_Index = 0; dino_Index < jMax; dino_Index++)
+            for (int dino_Index = 0; dino_Index < dinoCount; dino_Index++)
             {
                 Dino dino = era.dinos[dino_Index];
 
                 GameObject clone = Instantiate(carousselCardPrefab);
                 clone.name = dino.Name + "Card";
                 clone.transform.parent = this.transform;
-                clone.transform.position = cardsPos2[dino_Index];
+                clone.transform.position = layoutPositions[dino_Index];
                 // Scales uniformly so the clone's x scale matches the slot's x scale.
-                clone.transform.localScale *= cardsScale2[dino_Index] / clone.transform.localScale.x;
-                clone.transform.rotation = cardsRot2[dino_Index];
+                clone.transform.localScale *= layoutScales[dino_Index] / clone.transform.localScale.x;
+                clone.transform.rotation = layoutRotations[dino_Index];
 
                 WallCardView cardObj = clone.GetComponent<WallCardView>();
                 cardObj.Dino = dino;
                 cardObj.MyEraIndex = era_Index;
                 cardObj.MyCardIndex = dino_Index;
                 cardObj.FocusEraIndex = currentEraIdx;
-                cardObj.SiblingCardCount = jMax;
+                cardObj.SiblingCardCount = dinoCount;
                 cardObj.EraGroupOffset = this.eraGroupOffset;
                 cardObj.EraAnimationDelay = this.eraAnimationDelay;
                 cardObj.CardAnimationDelay = this.cardAnimationDelay;
