@@ -105,7 +105,7 @@ public class TimelineView : View
 			// is still created.
 			if (!era.yearSkip)
 			{
-				GameObject year = Instantiate(YearBubble) as GameObject;
+				GameObject year = Instantiate(YearBubble);
 				GameObject textField = year.SearchChild("year");
 				Text yearText = textField.GetComponentInChildren<Text>();
 					
@@ -162,7 +162,7 @@ public class TimelineView : View
 		{			
 			Era era = eras[ i ];
 
-			GameObject icon = Instantiate(IconBubble) as GameObject;
+			GameObject icon = Instantiate(IconBubble);
 			GameObject image = icon.SearchChild("image");
 			
 			if(image == null)
