@@ -6,11 +6,11 @@ public class LoadNextSceneOnBtnEscape : MonoBehaviour
 {
 	void Start ()
 	{
-		LoadNextSceneOnBtnEscape[] level = FindObjectsOfType<LoadNextSceneOnBtnEscape>();
+		LoadNextSceneOnBtnEscape[] instances = FindObjectsOfType<LoadNextSceneOnBtnEscape>();
 
 		// Only the first instance found persists across loads. Any other removes just this
 		// component, not its GameObject.
-		if (level.Length > 1 && level[0] != this)
+		if (instances.Length > 1 && instances[0] != this)
 			Destroy(this);
 		else
 			DontDestroyOnLoad(gameObject);

@@ -13,11 +13,11 @@ public class LoadNextSceneOnMultiTap : MonoBehaviour
 
 	private void Start ()
 	{
-		LoadNextSceneOnMultiTap[] level = FindObjectsOfType<LoadNextSceneOnMultiTap>();
+		LoadNextSceneOnMultiTap[] instances = FindObjectsOfType<LoadNextSceneOnMultiTap>();
 
 		// If more than one instance exists, this component removes itself. Otherwise the object
 		// persists across scene loads.
-		if (level.Length > 1)
+		if (instances.Length > 1)
 			Destroy(this);
 		else
 			DontDestroyOnLoad(gameObject);
