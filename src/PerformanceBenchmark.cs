@@ -129,13 +129,13 @@ public class PerformanceBenchmark : MonoBehaviour
             UnityEngine.Debug.LogError( "performanceSceneryPrefab null or empty" );
             return;
         }
-        GameObject so = Resources.Load<GameObject>( performanceSceneryPrefabPath );
-        if ( so == null ) {
+        GameObject sceneryPrefab = Resources.Load<GameObject>( performanceSceneryPrefabPath );
+        if ( sceneryPrefab == null ) {
             UnityEngine.Debug.LogError("Unable to load prefab @" + performanceSceneryPrefabPath );
             return;
         }
 
-        scenery = Instantiate( so );
+        scenery = Instantiate( sceneryPrefab );
 		scenery.transform.parent = transform;
 		scenery.transform.localPosition = Vector3.zero;
 		scenery.transform.localRotation = Quaternion.identity;
