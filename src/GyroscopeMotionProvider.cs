@@ -31,8 +31,8 @@ public class GyroscopeMotionProvider : IMotionProvider {
 		// the final quaternion rotates it 180° about z.
 		Quaternion rot = Quaternion.Euler(90f, 180f, 0f);
 		Quaternion gyro = new Quaternion(gr.attitude.x, gr.attitude.y, gr.attitude.z, gr.attitude.w);
-		Quaternion translation = new Quaternion(0.0f, 0.0f, 1.0f, 0.0f);
-		return rot*gyro*translation;
+		Quaternion halfTurnZ = new Quaternion(0.0f, 0.0f, 1.0f, 0.0f);
+		return rot*gyro*halfTurnZ;
 	}
 
 	public void OnDebugGUI()
