@@ -103,11 +103,11 @@ public class AudioBehavior : MonoBehaviour
     float oldPos2; float pos2;
     float oldPos3; float pos3;
     float oldPos4; float pos4;
-    bool bool1; bool bool2; bool bool3; bool bool4;
-    float deltaY1;
-    float deltaY2;
-    float deltaY3;
-    float deltaY4;
+    bool stepArmed1; bool stepArmed2; bool stepArmed3; bool stepArmed4;
+    float deltaX1;
+    float deltaX2;
+    float deltaX3;
+    float deltaX4;
     float prevTime;
     /// <summary>
     /// One timer per foot, in the same order as the armed flags: front right, front left, rear
@@ -135,10 +135,10 @@ public class AudioBehavior : MonoBehaviour
         // This sets the global listener volume, which affects every sound in the scene and not
         // just this creature.
         AudioListener.volume = 1;
-        bool2 = false;
-        bool2 = false;
-        bool2 = false;
-        bool2 = false;
+        stepArmed2 = false;
+        stepArmed2 = false;
+        stepArmed2 = false;
+        stepArmed2 = false;
         // Starting the timers at the current time means no foot can sound until FootstepTimeOut
         // has passed.
         nextFootStepSound = Time.time;
@@ -232,12 +232,12 @@ public class AudioBehavior : MonoBehaviour
                 oldPos1 = pos1;
                 // This needs BodyCentre, which is only assigned in Start.
                 pos1 = BodyCentre.transform.InverseTransformPoint(frontRightFoot.transform.position).x;
-                deltaY1 = pos1 - oldPos1;
-                if (deltaY1 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
-                    bool1 = true;
-                if (bool1 && deltaY1 > 0 && (Time.time - nextFootStepSound > this.FootstepTimeOut))
+                deltaX1 = pos1 - oldPos1;
+                if (deltaX1 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
+                    stepArmed1 = true;
+                if (stepArmed1 && deltaX1 > 0 && (Time.time - nextFootStepSound > this.FootstepTimeOut))
                 {
-                    bool1 = false;
+                    stepArmed1 = false;
                     Footstep(frontRightFoot);
                     nextFootStepSound = Time.time;
                 }
@@ -246,12 +246,12 @@ public class AudioBehavior : MonoBehaviour
             {
                 oldPos2 = pos2;
                 pos2 = BodyCentre.transform.InverseTransformPoint(frontLeftFoot.transform.position).x;
-                deltaY2 = pos2 - oldPos2;
-                if (deltaY2 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
-                    bool2 = true;
-                if (bool2 && deltaY2 > 0 && (Time.time - nextFootStepSound2 > this.FootstepTimeOut))
+                deltaX2 = pos2 - oldPos2;
+                if (deltaX2 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
+                    stepArmed2 = true;
+                if (stepArmed2 && deltaX2 > 0 && (Time.time - nextFootStepSound2 > this.FootstepTimeOut))
                 {
-                    bool2 = false;
+                    stepArmed2 = false;
                     Footstep(frontLeftFoot);
                     nextFootStepSound2 = Time.time;
                 }
@@ -260,12 +260,12 @@ public class AudioBehavior : MonoBehaviour
             {
                 oldPos3 = pos3;
                 pos3 = BodyCentre.transform.InverseTransformPoint(rearLeftFoot.transform.position).x;
-                deltaY3 = pos3 - oldPos3;
-                if (deltaY3 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
-                    bool3 = true;
-                if (bool3 && deltaY3 > 0 && (Time.time - nextFootStepSound3 > this.FootstepTimeOut))
+                deltaX3 = pos3 - oldPos3;
+                if (deltaX3 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
+                    stepArmed3 = true;
+                if (stepArmed3 && deltaX3 > 0 && (Time.time - nextFootStepSound3 > this.FootstepTimeOut))
                 {
-                    bool3 = false;
+                    stepArmed3 = false;
                     Footstep(rearLeftFoot);
                     nextFootStepSound3 = Time.time;
                 }
@@ -274,12 +274,12 @@ public class AudioBehavior : MonoBehaviour
             {
                 oldPos4 = pos4;
                 pos4 = BodyCentre.transform.InverseTransformPoint(rearRightFoot.transform.position).x;
-                deltaY4 = pos4 - oldPos4;
-                if (deltaY4 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
-                    bool4 = true;
-                if (bool4 && deltaY4 > 0 && (Time.time - nextFootStepSound4 > this.FootstepTimeOut))
+                deltaX4 = pos4 - oldPos4;
+                if (deltaX4 < resetDistance) //Move backwards before thinking about playing a footstep should not cause footsteps but we could also have a delay
+                    stepArmed4 = true;
+                if (stepArmed4 && deltaX4 > 0 && (Time.time - nextFootStepSound4 > this.FootstepTimeOut))
                 {
-                    bool4 = false;
+                    stepArmed4 = false;
                     Footstep(rearRightFoot);
                     nextFootStepSound4 = Time.time;
                 }
