@@ -44,7 +44,7 @@ public class FootPlacement : MonoBehaviour {
 	float deltaY;
 	float posLinks, oldposLinks;
 	float posRechts, oldposRechts;
-	float addit, addit2;
+	float leftBlendRate, rightBlendRate;
 	Vector3 rightpos= new Vector3();
 	Vector3 leftpos= new Vector3();
 
@@ -148,15 +148,15 @@ public class FootPlacement : MonoBehaviour {
 				// the remaining gap per frame.
 				IKTargetLinksVoor.position = Vector3.Lerp(IKTargetLinksVoor.position,LeftRelativePos,Smoothness*Time.smoothDeltaTime) ;
 				LeftTargetStifness = 0;
-				addit = 1;
+				leftBlendRate = 1;
 			}
 			if(FootDownLeft){
 				// Planted foot converges five times faster, so it settles on the stored point
 				// within a few frames.
 				IKTargetLinksVoor.position = Vector3.Lerp(IKTargetLinksVoor.position, leftpos,Smoothness*5*Time.smoothDeltaTime) ;
-				// addit and addit2 scale the weight blend: blending in (4) is four times faster
+				// The blend rates scale the weight blend: blending in (4) is four times faster
 				// than blending out (1).
-				addit = 4;
+				leftBlendRate = 4;
 				LeftTargetStifness = 1;
 				if(PlaceAtExactHeight){
 					// Height is forced after the lerp so the pinned target never drifts off the
@@ -167,11 +167,11 @@ public class FootPlacement : MonoBehaviour {
 			if(!FootDownRight){
 				IKTargetRechtsVoor.position = Vector3.Lerp(IKTargetRechtsVoor.position,RightRelativePos,Smoothness*Time.smoothDeltaTime) ;
 				RightTargetStifness = 0;
-				addit2 = 1;
+				rightBlendRate = 1;
 			}
 			if(FootDownRight){
 				IKTargetRechtsVoor.position = Vector3.Lerp(	IKTargetRechtsVoor.position,rightpos, Smoothness*5*Time.smoothDeltaTime) ;
-				addit2 = 4;
+				rightBlendRate = 4;
 				RightTargetStifness = 1;
 				if(PlaceAtExactHeight){
 					IKTargetRechtsVoor.position = new Vector3(IKTargetRechtsVoor.position.x,ExactPlacementHeight,IKTargetRechtsVoor.position.z);
@@ -180,10 +180,10 @@ public class FootPlacement : MonoBehaviour {
 
 
 
-			// Exponential approach, not a timed tween: with Stickyness 3, addit 4 and 0.016 s the
+			// Exponential approach, not a timed tween: with Stickyness 3, blend rate 4 and 0.016 s the
 			// weight closes about 19% of the gap per frame.
-			RechtsStifness = Mathf.Lerp(RechtsStifness,RightTargetStifness,Stickyness*addit2*Time.smoothDeltaTime);
-			LinksStifness = Mathf.Lerp(LinksStifness,LeftTargetStifness ,Stickyness*addit* Time.smoothDeltaTime);
+			RechtsStifness = Mathf.Lerp(RechtsStifness,RightTargetStifness,Stickyness*rightBlendRate*Time.smoothDeltaTime);
+			LinksStifness = Mathf.Lerp(LinksStifness,LeftTargetStifness ,Stickyness*leftBlendRate* Time.smoothDeltaTime);
 
 			limbRechtsVoor.solver.IKPositionWeight = RechtsStifness;
 			limbLinksVoor.solver.IKPositionWeight = LinksStifness;
