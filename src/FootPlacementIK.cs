@@ -376,19 +376,19 @@ public class FootPlacementIK : MonoBehaviour
     {
         // A near-straight leg (segment angle under the threshold, e.g. 10°) counts as
         // overstretched.
-        bool potentialBugFix = Vector3.Angle(upperLeg.position - lowerLeg.position, lowerLeg.position - foot.position) <= overstretchAngleThreshold;
-        if (!potentialBugFix)
+        bool overstretchedOrFloating = Vector3.Angle(upperLeg.position - lowerLeg.position, lowerLeg.position - foot.position) <= overstretchAngleThreshold;
+        if (!overstretchedOrFloating)
         {
             // Also release when the solved foot still sits at or above the ceiling.
-            potentialBugFix = foot.position.y >= releaseCelingY;
+            overstretchedOrFloating = foot.position.y >= releaseCelingY;
         }
 
-        if (potentialBugFix)
+        if (overstretchedOrFloating)
         {
             Debug.DrawRay(lowerLeg.position, -root.forward * 2f, Color.red, 10f);
             Debug.DrawRay(foot.position, -root.forward * 2f, Color.red, 10f);
         }
-        return potentialBugFix;
+        return overstretchedOrFloating;
     }
 
     // enumerate childs for drawing, start with smallest bone and trace up in hierarchy
