@@ -94,12 +94,12 @@ public class MotionHistory
             else
             {
                 forward = Vector3.zero;
-                float maxTime = Time.realtimeSinceStartup - forwardVelocityTimespan / speed;
+                float windowStart = Time.realtimeSinceStartup - forwardVelocityTimespan / speed;
                 int steps = 0;
                  
                 for (int i = 1; i < size; i++)
                 {
-                    if (history[i].time > maxTime)
+                    if (history[i].time > windowStart)
                     {
                         forward += (history[i].position - history[i - 1].position).normalized;
                         steps++;
@@ -123,14 +123,14 @@ public class MotionHistory
         int size = history.Count;
         if (size > 1)
         {
-            float timespan = Time.realtimeSinceStartup - velocityTimespan / speed;
+            float windowStart = Time.realtimeSinceStartup - velocityTimespan / speed;
             bool hit = false;
             float timeStart = 0f;
 
             for (int i = 1; i < size; i++)
             {
                 MotionHistoryData fixedHistory = history[i];
-                if (fixedHistory.time > timespan)
+                if (fixedHistory.time > windowStart)
                 {
                     if (hit == false)
                     {
