@@ -87,8 +87,8 @@ public class TargetFollower : MonoBehaviour
 	{
 		var deltatime = Time.deltaTime;
 		var targetPosition = GetTargetPosition();
-		var targetTransform = movementReference.transform;
-		Debug.DrawLine(targetTransform.position, targetPosition, Color.white);
+		var movementRef = movementReference.transform;
+		Debug.DrawLine(movementRef.position, targetPosition, Color.white);
 		
 		smoothRotation.accelerationSpeed = steerAcceleration;
 		smoothRotation.maxSpeed = steerMaxSpeed;
@@ -104,7 +104,7 @@ public class TargetFollower : MonoBehaviour
 		
 		Debug.DrawRay(transform.position, newRotation * Vector3.up * 10, Color.magenta, 0, false);
 		
-		var rotatePoint = targetTransform.position;
+		var rotatePoint = movementRef.position;
 		var displaceRotationPointHorizontal = new Vector3(rotatePoint.x, transform.position.y, rotatePoint.z);
 		
 		var offsetRotationAngle = Quaternion.Angle(transform.rotation, newRotation);
