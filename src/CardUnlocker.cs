@@ -59,11 +59,11 @@ public class CardUnlocker : MonoBehaviour {
         foot = transform.FindChild("r_FootContainer").FindChild("r_Foot").gameObject;
         // buffer a couple of footsteps and pre instantiate them
         for (var i = 0; i < 5; i++) {
-            GameObject foo = Instantiate(foot);
-            foo.transform.SetParent(foot.transform.parent, true);
-            foo.transform.localScale = Vector3.one;
-            foo.SetActive(false);
-            footsteps.Add(foo);
+            GameObject footstep = Instantiate(foot);
+            footstep.transform.SetParent(foot.transform.parent, true);
+            footstep.transform.localScale = Vector3.one;
+            footstep.SetActive(false);
+            footsteps.Add(footstep);
         }
         foot.SetActive(false);
     }
@@ -133,32 +133,32 @@ public class CardUnlocker : MonoBehaviour {
     private static void DoParticle(GameObject footprint, RectTransform parentRect) {
         footprint.SetActive(true);
 
-        var a = footprint.GetComponent<RectTransform>();
+        var footprintRect = footprint.GetComponent<RectTransform>();
         var img = footprint.GetComponent<Image>();
 
         // The footprints are pooled and reused on every unlock, so tweens left over from the last
         // card are killed before new ones start.
         DOTween.Kill(footprint);
-        DOTween.Kill(a);
+        DOTween.Kill(footprintRect);
         DOTween.Kill(img);
 
         // Footprint position
-        a.localScale = Vector3.one * Random.Range(1.5f, 3f);
-        a.localEulerAngles = new Vector3(0, 0, Random.Range(0, 360));
+        footprintRect.localScale = Vector3.one * Random.Range(1.5f, 3f);
+        footprintRect.localEulerAngles = new Vector3(0, 0, Random.Range(0, 360));
 
         var start = new Vector3();
         start.x = Random.Range(-parentRect.rect.width / 2, parentRect.rect.width / 2);
         start.y = Random.Range(-parentRect.rect.height / 2, parentRect.rect.height / 2);
-        a.localPosition = start;
+        footprintRect.localPosition = start;
 
         // The shake is delayed until the 0.1 s fade-in is complete.
-        a.DOShakePosition(0.3f, 1, 10, 90, false).SetDelay(0.3f);
-        a.DOScale(50f, 7f);
+        footprintRect.DOShakePosition(0.3f, 1, 10, 90, false).SetDelay(0.3f);
+        footprintRect.DOScale(50f, 7f);
 
         // alpha
-        var c = img.color;
-        c.a = 0;
-        img.color = c;
+        var color = img.color;
+        color.a = 0;
+        img.color = color;
 
         // transparency
         var delay = 0f;
@@ -184,9 +184,9 @@ public class CardUnlocker : MonoBehaviour {
             DOTween.Kill(img);
 
             if (child.name == "r_Radial") {
-                var i = img.color;
-                i.a = 0;
-                img.color = i;
+                var color = img.color;
+                color.a = 0;
+                img.color = color;
 
                 child.DOScale(10f, 1f);
                 img.DOFade(1, 0.5f);
@@ -195,9 +195,9 @@ public class CardUnlocker : MonoBehaviour {
                 img.DOFade(0, 0.5f).SetDelay(0.5f);
             }
             else {
-                var i = img.color;
-                i.a = 1;
-                img.color = i;
+                var color = img.color;
+                color.a = 1;
+                img.color = color;
 
                 child.DOScaleX(10f, 1f);
                 // Every non-radial child hides the whole explosion when its fade ends, and since
@@ -230,10 +230,10 @@ public class CardUnlocker : MonoBehaviour {
         sound.Play();
 
         // Animate into collection button
-        var r = displayedCard.GetComponent<RectTransform>();
-        r.DORotate(new Vector3(0, 0, 720), 0.3f, RotateMode.FastBeyond360);
-        r.DOScale(Vector3.one * 0.3f, 0.15f);
-        r.DOLocalMove(collectionButton.localPosition, 0.25f)
+        var cardRect = displayedCard.GetComponent<RectTransform>();
+        cardRect.DORotate(new Vector3(0, 0, 720), 0.3f, RotateMode.FastBeyond360);
+        cardRect.DOScale(Vector3.one * 0.3f, 0.15f);
+        cardRect.DOLocalMove(collectionButton.localPosition, 0.25f)
             .OnComplete(() => {
                 // The scale is restored before the punch so repeated punches don't build on a
                 // scale left by a punch that was cut off.
