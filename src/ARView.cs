@@ -139,7 +139,7 @@ public class ARView : View
         }
     }
 
-    private void BeginLoadScene(TransitionData obj)
+    private void BeginLoadScene(TransitionData data)
     {
         HideUI();
     }
@@ -169,18 +169,18 @@ public class ARView : View
             hamsterSelector.ShowUI(transitionData.ARFrontFacingCamera);
         }
 
-        var trackableHandle = GameObject.FindObjectsOfType<HamsterTrackableEventHandler>();
-        foreach (var trackable in trackableHandle)
+        var trackableHandlers = GameObject.FindObjectsOfType<HamsterTrackableEventHandler>();
+        foreach (var trackable in trackableHandlers)
         {
             // Card-tracked hamsters are used only with the back camera; the gesture poser only
             // with the front.
             trackable.gameObject.SetActive( !transitionData.ARFrontFacingCamera );
         }
 
-        var gesturerPoser = GameObject.FindObjectOfType<HamsterGesturePoser>();
-        if (gesturerPoser != null)
+        var gesturePoser = GameObject.FindObjectOfType<HamsterGesturePoser>();
+        if (gesturePoser != null)
         {
-            gesturerPoser.gameObject.SetActive( transitionData.ARFrontFacingCamera );
+            gesturePoser.gameObject.SetActive( transitionData.ARFrontFacingCamera );
         }
 
         // disable other games element in frontfacing camera mode 
