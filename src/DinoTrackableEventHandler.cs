@@ -105,10 +105,10 @@ public class DinoTrackableEventHandler : MonoBehaviour, ITrackableEventHandler
     {
         if (cardUnlocker != null)
         {
-            // A true result means the card stays locked, so nothing is shown and the target is not
-            // told it was found.
-            bool locked = cardUnlocker.RegisterCard(dino);
-            if (locked) return;
+            // A true result means the card was just unlocked and is being revealed, so the dino is
+            // not shown and the target is not told it was found.
+            bool newlyUnlocked = cardUnlocker.RegisterCard(dino);
+            if (newlyUnlocked) return;
         }
 
         ShowDino();
