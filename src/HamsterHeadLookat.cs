@@ -76,10 +76,10 @@ public class HamsterHeadLookat : MonoBehaviour {
             }
             if (camTrans == null)
             {
-                Vuforia.VuforiaBehaviour v = FindObjectOfType<Vuforia.VuforiaBehaviour>();
-                if (v != null)
+                Vuforia.VuforiaBehaviour vuforiaBehaviour = FindObjectOfType<Vuforia.VuforiaBehaviour>();
+                if (vuforiaBehaviour != null)
                 {
-                    Camera arCam = v.GetComponentInChildren<Camera>();
+                    Camera arCam = vuforiaBehaviour.GetComponentInChildren<Camera>();
                     if (arCam != null)
                     {
                         camTrans = arCam.transform;
@@ -97,8 +97,8 @@ public class HamsterHeadLookat : MonoBehaviour {
     {
         // The look-at fades in only while the camera is within lookatMaxAngle of the hamster's
         // front.
-        float lerpMaxAngle = Vector3.Angle(-camTrans.forward, transform.forward);
-        if (rndToggle && lerpMaxAngle < lookatMaxAngle)
+        float camAngle = Vector3.Angle(-camTrans.forward, transform.forward);
+        if (rndToggle && camAngle < lookatMaxAngle)
         {
             // Takes tweenDuration to go from 0 to 1, about 0.04 per frame at 0.4 s and 60 fps.
             lerp = Mathf.Min(1f, lerp + Time.deltaTime / tweenDuration);
