@@ -171,10 +171,10 @@ public class HamsterSelector : MonoBehaviour {
             SetButtons(true);
         }
 
-        HamsterGesturePoser ghp = FindObjectOfType(typeof(HamsterGesturePoser)) as HamsterGesturePoser;
-        if(ghp != null && ghp.enabled && ghp.gameObject.activeInHierarchy)
+        HamsterGesturePoser gesturePoser = FindObjectOfType(typeof(HamsterGesturePoser)) as HamsterGesturePoser;
+        if(gesturePoser != null && gesturePoser.enabled && gesturePoser.gameObject.activeInHierarchy)
         {
-            ghp.ShowHamster(currentHamsterIdx);
+            gesturePoser.ShowHamster(currentHamsterIdx);
         }
     }
 
