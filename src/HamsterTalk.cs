@@ -143,12 +143,12 @@ public class HamsterTalk : MonoBehaviour
 		{
 			for (int i = 0; i < this.Triggers.Count; i++)
 			{
-				string text = this.Triggers[i];
+				string trigger = this.Triggers[i];
 				// Picks the first non-empty trigger that differs from the previous one, so two
 				// specials in a row never reuse a trigger unless none other exists.
-				if (!string.IsNullOrEmpty(text) && text != this.oldstring)
+				if (!string.IsNullOrEmpty(trigger) && trigger != this.oldstring)
 				{
-					this.triggerstring = text;
+					this.triggerstring = trigger;
 					break;
 				}
 			}
@@ -208,10 +208,10 @@ public class HamsterTalk : MonoBehaviour
 		this.animPlaying_Special = false;
 	}
 
-	private void InitAudio(GameObject source, float near, float far, float gain, float volume)
+	private void InitAudio(GameObject mouth, float near, float far, float gain, float volume)
 	{
 		// Adds a new AudioSource on every call, so this should run once per mouth.
-		AudioSource audioSource = source.AddComponent<AudioSource>();
+		AudioSource audioSource = mouth.AddComponent<AudioSource>();
 		audioSource.rolloffMode = AudioRolloffMode.Linear;
 		audioSource.maxDistance = far;
 		audioSource.minDistance = near;
@@ -246,9 +246,9 @@ public class HamsterTalk : MonoBehaviour
 		}
 		if (this.TriggerObject != null && this.CameraPointer != null)
 		{
-			Vector3 normalized = (this.TriggerObject.position - this.CameraPointer.position).normalized;
-			this.direction = Mathf.Abs(Vector3.Dot(normalized, this.CameraPointer.right));
-			this.dot = Vector3.Dot(normalized, this.CameraPointer.forward);
+			Vector3 toTrigger = (this.TriggerObject.position - this.CameraPointer.position).normalized;
+			this.direction = Mathf.Abs(Vector3.Dot(toTrigger, this.CameraPointer.right));
+			this.dot = Vector3.Dot(toTrigger, this.CameraPointer.forward);
 			// dot is 1 when the trigger object is dead ahead of the camera; with
 			// TriggerDistance 0.05 it must be above 0.95, roughly within 18 degrees.
 			if (1f - this.dot < this.TriggerDistance && Time.time - this.lastSpecialTime > this.specialTimer)
