@@ -21,7 +21,7 @@ public class HamsterGesturePoser : MonoBehaviour
     GameObject hamsterGO;
     HamsterTalk talkComp;
     bool twoFingersDown = false;
-    bool drawWasInterupted = false;
+    bool dragWasInterrupted = false;
     Vector3 dragDeltaPos = Vector3.zero;
     Vector3 drag2DeltaPos = Vector3.zero;
     float currentZoom = 1f;
@@ -192,7 +192,7 @@ public class HamsterGesturePoser : MonoBehaviour
     {
         if (hamsterGO == null) { return; }
 
-        drawWasInterupted = false;
+        dragWasInterrupted = false;
         twoFingersDown = false; // remove state in case it was stuck
                                 // calc startupoffset to make drag smoother
         if (twoFingersDown == false)    // block translate due to flying parent
@@ -208,7 +208,7 @@ public class HamsterGesturePoser : MonoBehaviour
         if (hamsterGO == null) { return; }
 
         // After a pinch or two-finger drag, one-finger moves stay off until the next drag start.
-        if (drawWasInterupted || twoFingersDown
+        if (dragWasInterrupted || twoFingersDown
             || Input.touchCount > 1) {
             // don't translate due to rotation
             return;
@@ -243,7 +243,7 @@ public class HamsterGesturePoser : MonoBehaviour
     {
         if (hamsterGO == null) { return; }
 
-        drawWasInterupted = true;
+        dragWasInterrupted = true;
 
         if (inverse)
         {
@@ -265,7 +265,7 @@ public class HamsterGesturePoser : MonoBehaviour
 	{
         if (hamsterGO == null) { return; }
 
-        drawWasInterupted = true;
+        dragWasInterrupted = true;
 
         // 20 px gives a step of 5 degrees; -20 px gives 355, which turns the same as adding 5.
         currentYaw -= Mathf.Repeat(gesture.deltaPosition.x * yawPitchSpeed, 360f);
@@ -315,7 +315,7 @@ public class HamsterGesturePoser : MonoBehaviour
             return true;
         }
         Plane[] planes = GeometryUtility.CalculateFrustumPlanes(cam);
-        Bounds localBounds = myRenderer.bounds;
-        return GeometryUtility.TestPlanesAABB(planes, localBounds);
+        Bounds worldBounds = myRenderer.bounds;
+        return GeometryUtility.TestPlanesAABB(planes, worldBounds);
     }
 }
