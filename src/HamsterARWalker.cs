@@ -194,7 +194,7 @@ public class HamsterARWalker : MonoBehaviour {
             // Kill first so the shrink doesn't fight a restore tween still running from
             // StopWalking.
             this.hideObject.DOKill();
-            this.hideObject.DOScale((Vector2)Vector3.zero, 0.25f);
+            this.hideObject.DOScale(Vector3.zero, 0.25f);
         }
 
         // select point to walk to

@@ -70,7 +70,7 @@ public class HamsterGesturePoser : MonoBehaviour
         // idx must be a valid index into hamsterPrefabs; a bad index throws here, after the old
         // hamster is already gone.
         GameObject resource = hamsterPrefabs[idx];
-        hamsterGO = Instantiate(resource) as GameObject;
+        hamsterGO = Instantiate(resource);
         myRenderer = hamsterGO.GetComponentInChildren<Renderer>();
         talkComp = hamsterGO.GetComponentInChildren<HamsterTalk>();
         if(talkComp != null)
