@@ -22,8 +22,7 @@ public class HamsterTrackableEventHandler : DinoTrackableEventHandler
         // a second.
         this.ClearCurrentHamster();
         // idx must be a valid index into hamsterPrefabs or this throws.
-        GameObject original = this.hamsterPrefabs[idx];
-        this.hamsterGO = UnityEngine.Object.Instantiate<GameObject>(original);
+        this.hamsterGO = UnityEngine.Object.Instantiate<GameObject>(this.hamsterPrefabs[idx]);
         this.hamsterGO.transform.parent = base.transform;
         this.hamsterGO.transform.localPosition = Vector3.zero;
         this.hamsterGO.transform.localRotation = Quaternion.identity;
