@@ -24,8 +24,6 @@ namespace Vuforia
         // A copy made by Instantiate shares the original's list; it starts its own.
         private TrackableBehaviour handlersOwner;
 
-        public Status CurrentStatus { get { return currentStatus; } }
-
         public void RegisterTrackableEventHandler(ITrackableEventHandler handler)
         {
             if (!Handlers().Contains(handler))

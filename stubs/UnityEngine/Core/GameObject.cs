@@ -34,8 +34,6 @@ namespace UnityEngine
 
 		public string tag { get; set; } = "Untagged";
 
-		public bool CompareTag(string t) { return tag == t; }
-
 		public bool activeSelf { get { return activeFlag; } }
 
 		public bool activeInHierarchy
@@ -167,8 +165,6 @@ namespace UnityEngine
 		public Transform transform { get { return owner.transform; } }
 
 		public string tag { get { return owner.tag; } set { owner.tag = value; } }
-
-		public bool CompareTag(string t) { return owner.tag == t; }
 
 		public T GetComponent<T>() { return owner.GetComponent<T>(); }
 

@@ -10,7 +10,6 @@ namespace UnityEngine
 		public Plane(Vector3 inNormal, Vector3 inPoint) { normal = inNormal.normalized; distance = -Vector3.Dot(normal, inPoint); }
 		public Plane(Vector3 inNormal, float d) { normal = inNormal.normalized; distance = d; }
 
-		public float GetDistanceToPoint(Vector3 point) { return Vector3.Dot(normal, point) + distance; }
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float vdot = Vector3.Dot(ray.direction, normal);

@@ -5,8 +5,6 @@ namespace UnityEngine
 	{
 		static System.Random rng = new System.Random(0);
 
-		public static void InitState(int seed) { rng = new System.Random(seed); }
-
 		/// <summary>Engine reset: back to the fixed start seed 0.</summary>
 		internal static void ResetState() { rng = new System.Random(0); }
 
